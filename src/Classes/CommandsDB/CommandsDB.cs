@@ -1,0 +1,120 @@
+using SelvaTro.Classes.Rebuid;
+
+using SelvaTro.DataBase;
+using Newtonsoft.Json;
+using System;
+using System.Linq;
+using System.Threading;
+using static SelvaTro.DataBase.CouchDB;
+
+namespace SelvaTro.Classes.CommandsDB
+{
+    /// <summary>
+    /// Starts its polling thread on construction; Dispose aborts that thread.
+    /// </summary>
+    class CommandsDB : IDisposable
+    {
+        Thread mainThread;
+        public bool RunThread
+        {
+            get { var tmp = true; lock (lockThread) { tmp = runThread; }; return tmp; }
+            set { lock (lockThread) { runThread = value; }; }
+        }
+        bool runThread = true;
+        object lockThread = new object();
+        public CommandsDB()
+        {
+            mainThread = new Thread(ThreadCommands);
+            mainThread.Start();
+        }
+
+        void IDisposable.Dispose()
+        {
+            if (mainThread != null)
+            { mainThread.Abort(); mainThread = null; }
+        }
+        private void ThreadCommands()
+        {
+            var lastSeq = CouchDB.ReadCommandLastSeq(CouchDB.enumTypeConnection.Client);
+
+            // Only the loop condition reads the flag, so clearing RunThread stops polling after
+            // the current pass and its one-second sleep, not mid-request.
+            while (RunThread) //#LOCK
+            {
+                try
+                {
+                    dynamic res = JsonConvert.DeserializeObject(CouchDB.ReadCommandDocument(CouchDB.enumTypeConnection.Client, 1, lastSeq), Tools.jsonSettings);
+                    if (res?.results?.Count > 0)
+                    {
+                        for (int i = 0; i < res.results.Count; i++)
+                        {
+                            string id = res.results[i].id;
+
+                            // The sequence advances before the id is checked, so documents that
+                            // are not rebuild requests are consumed and never revisited.
+                            lastSeq = res.results[i].seq;
+
+                            string[] data = id.Split('_');
+                            // Only ids of exactly three underscore-separated parts ending in
+                            // "RebuildImage" are handled; other ids are skipped.
+                            if ((data.Count() == 3) && (data[2] == "RebuildImage"))
+                            {
+                                dynamic docTask = JsonConvert.DeserializeObject(CouchDB.Get_Couch_content(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.commands, id), Tools.jsonSettings);
+
+                                // A missing or unparsable prepress value selects mode 1, because
+                                // TryParse leaves pp at zero on failure and only 2 picks the
+                                // second mode.
+                                int pp = 1;
+                                if (docTask.prepress != null)
+                                {
+                                    int.TryParse((string)docTask.prepress, out pp);
+                                }
+
+
+
+                                LogFiles.SaveLogFile(String.Format("Rebuild composition pp: {0}", pp.ToString()), LogFiles.enumSource.ComandsDB);
+
+                                if (pp == 2)
+                                {
+                                    LogFiles.SaveLogFile(String.Format("Rebuild composition start pp2"), LogFiles.enumSource.ComandsDB);
+                                    using (RebuidComposition2 RebuidComposition = new RebuidComposition2((string)docTask.job_name))
+                                    {
+                                        int client = 1;
+
+                                        // An empty Error on the composition object is written back
+                                        // as success; the number passed is the prepress mode used.
+                                        CouchDB.WriteCommandDocument(
+                                            (CouchDB.enumTypeConnection)client,
+                                            (string)docTask.job_name,
+                                            2,
+                                            RebuidComposition.Error == ""
+                                            );
+                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", RebuidComposition.Error), LogFiles.enumSource.ComandsDB);
+                                    }
+                                }
+                                else
+                                {
+                                    using (RebuidComposition RebuidComposition = new RebuidComposition((string)docTask.job_name))
+                                    {
+                                        int client = 1;
+                                        CouchDB.WriteCommandDocument(
+                                            (CouchDB.enumTypeConnection)client,
+                                            (string)docTask.job_name,
+                                            1,
+                                            RebuidComposition.Error == ""
+                                            );
+                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", RebuidComposition.Error), LogFiles.enumSource.ComandsDB);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                catch { }
+                // One-second pause between feed reads, even after an error, so a failing database
+                // is not hammered.
+                Thread.Sleep(1000);
+            }
+        }
+    }
+}
