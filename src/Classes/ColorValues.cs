@@ -124,7 +124,7 @@ namespace SelvaTro.Classes
                         {
                             temp.Add(_rgbArr[i].ToInt());
                         }
-                        string[] cmykTmp = Tools.ConvertRGBArrayToCMYK(temp.ToArray());
+                        string[] cmykTmp = ConvertRGBArrayToCMYK(temp.ToArray());
                         List<string> rgbTmp = new List<string>();
                         rgbTmp.AddRange(_rgbArr);
 

@@ -1,6 +1,6 @@
 using ColorMine.ColorSpaces;
-using ColorMine.ColorSpaces.Comparisons;
 using ImageMagick;
+using ImageMagick.Factories;
 using SelvaTro.DataBase;
 using SelvaTro.Models;
 using SelvaTro.Models.FromServer;
@@ -12,7 +12,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Xml;
-using static SelvaTro.ColorValues;
+using static SelvaTro.Classes.ColorValues;
 
 namespace SelvaTro.Classes
 {
@@ -652,7 +652,7 @@ namespace SelvaTro.Classes
                             // Non-sheet previews are scaled to the total key width in pixels, with
                             // height kept in proportion, and that size is kept as the plate image
                             // size.
-                            converted.Scale((int)(KeyWidth * Keys), 0);
+                            converted.Scale((uint)(KeyWidth * Keys), 0);
                             myPPF.OriginalImageWidth4Plate = converted.Width;
                             myPPF.OriginalImageHeight4Plate = converted.Height;
                             myPPF.OriginalImageKeyWidth = key_width;
@@ -729,10 +729,10 @@ namespace SelvaTro.Classes
                 {
                     // Except for sheet setups, a plate smaller than the image grows to image size
                     // plus 10 pixels, leaving room for the 5-pixel offset from the bottom.
-                    if (Height <= image.Height) Height = image.Height + 10;
-                    if (Width <= image.Width) Width = image.Width + 10;
+                    if (Height <= image.Height) Height = (int)image.Height + 10;
+                    if (Width <= image.Width) Width = (int)image.Width + 10;
                 }
-                MagickImage convertedPlate = new MagickImage(MagickColors.LightGray, Width, Height);
+                MagickImage convertedPlate = new MagickImage(MagickColors.LightGray, (uint)Width, (uint)Height);
                 // The image sits 5 pixels above the plate's bottom edge, centred horizontally.
                 convertedPlate.Composite(image, Gravity.South, 0, 5);
                 return convertedPlate;
@@ -779,8 +779,8 @@ namespace SelvaTro.Classes
             double PrintHeight = ExtendedMethods.MmToPixel(ConfigFile.PrintHeight, myPPF.FirstDPI);
             if (PrintHeight > 0 && _im.Height > PrintHeight)
             {
-                _im.Crop(ExtendedMethods.ToInt(_im.Width), ExtendedMethods.ToInt(PrintHeight), Gravity.North);
-                _im.RePage();
+                _im.Crop((uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintHeight), Gravity.North);
+                _im.ResetPage();
             }
         }
         private void CropByOffset(ref MagickImage _im)
@@ -796,13 +796,13 @@ namespace SelvaTro.Classes
             {
                 // The bottom region up to the print start is painted white, blanking it without
                 // changing the image size.
-                MagickImage white = new MagickImage(MagickColors.White, ExtendedMethods.ToInt(_im.Width), ExtendedMethods.ToInt(PrintStart));
+                MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart));
                 _im.Composite(white, Gravity.South);
             }
             if (EndPrintLenght > 0 && _im.Height > EndPrintLenght)
             {
-                _im.Crop(ExtendedMethods.ToInt(_im.Width), ExtendedMethods.ToInt(_im.Height - EndPrintLenght), Gravity.South);
-                _im.RePage();
+                _im.Crop((uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(_im.Height - EndPrintLenght), Gravity.South);
+                _im.ResetPage();
             }
         }
 
@@ -812,12 +812,12 @@ namespace SelvaTro.Classes
             // so both end up exactly at CalculatedWidth.
             if (im.Width > CalculatedWidth)
             {
-                im.Crop(ExtendedMethods.ToInt(CalculatedWidth), im.Height, Gravity.Center);
-                im.RePage();
+                im.Crop((uint)ExtendedMethods.ToInt(CalculatedWidth), im.Height, Gravity.Center);
+                im.ResetPage();
             }
             if (im.Width < CalculatedWidth)
             {
-                MagickImage bground = new MagickImage(MagickColors.White, ExtendedMethods.ToInt(CalculatedWidth), im.Height);
+                MagickImage bground = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(CalculatedWidth), im.Height);
                 bground.Composite(im, Gravity.Center);
                 im = bground;
             }
@@ -830,7 +830,7 @@ namespace SelvaTro.Classes
             // keeping their content on the bottom edge.
             if (im.Height < PrintHeight)
             {
-                MagickImage bground = new MagickImage(MagickColors.White, im.Width, PrintHeight.ToInt());
+                MagickImage bground = new MagickImage(MagickColors.White, im.Width, (uint)PrintHeight.ToInt());
                 bground.Composite(im, Gravity.South);
                 im = bground;
             }

@@ -12,6 +12,8 @@ namespace SelvaTro.Classes
 		static string m_strLogPath;
 
         static bool logTypeText = true;
+
+        public enum enumSource { ComandsDB }
 		public LogFiles(string filePath)
 		{
 			m_strLogPath=filePath;
@@ -86,6 +88,11 @@ namespace SelvaTro.Classes
             }
             WriteFile(sPath, strLogMessage);
         }      
+        public static void SaveLogFile(string _message, enumSource _source)
+        {
+            SaveLogFile(_source + ": " + _message, 3);
+        }
+
         static  object csFileLock = new object();
         /// <summary>
         /// The lock keeps concurrent writers from interleaving lines in the daily file. The file is

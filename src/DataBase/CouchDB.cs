@@ -733,7 +733,7 @@ namespace SelvaTro.DataBase
             return retCode;
         }
 
-        static public string PNG_Couch(enumTypeConnection _conn, enumTypeDB _DBType, string _jobName, string _pngName, byte[] _png, bool _reverse, string _revision="")
+        static public string PNG_Couch(enumTypeConnection _conn, enumTypeDB _DBType, string _jobName, string _pngName, byte[] _png, bool _reverse = false, string _revision="")
         {
             string sResult = "";
             lock (oLockDB)

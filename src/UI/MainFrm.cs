@@ -23,6 +23,7 @@ using TrayIconRefresh;
 using License;
 using System.Net.NetworkInformation;
 using SelvaTro.UI;
+using FormSettings = SelvaTro.Properties.Settings;
 
 namespace SelvaTro.UI
 {
