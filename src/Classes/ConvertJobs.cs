@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace SelvaTro.Classes
@@ -71,8 +72,9 @@ namespace SelvaTro.Classes
                     keys.Add("127.0.0.1".ToUpper());
                 }
                 // Drops keys left empty, for example when no client IP is configured, so the view
-                // is not queried with an empty key.
+                // is not queried with an empty key, and repeated keys, which would list a job twice.
                 keys.RemoveAll(n => n == "");
+                keys = keys.Distinct().ToList();
 
                 dynamic jobs = JsonConvert.DeserializeObject(SelvaTro.DataBase.CouchDB.GetJson_View(SelvaTro.DataBase.CouchDB.enumTypeConnection.Server, SelvaTro.DataBase.CouchDB.enumTypeDB.SlicedJobs, "Jobs", keys), Tools.jsonSettings);
                 // Each row is queued only when its log exists and has status "EndServer"; rows

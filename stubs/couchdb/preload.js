@@ -46,3 +46,11 @@ http.OutgoingMessage.prototype.setHeader = function (name, value) {
   const fix = (v) => (typeof v === 'string' ? v.replace(/[^\x00-\xff]+/gu, encodeURIComponent) : v);
   return setHeader.call(this, name, Array.isArray(value) ? value.map(fix) : fix(value));
 };
+
+// (7) Design functions are compiled as `return <source>`, so one that starts with a comment spanning
+// lines compiles to `return;`. CouchDB takes them: compile `return (<source>)` instead.
+const Module = require('module');
+const compile = Module.prototype._compile;
+Module.prototype._compile = function (content, filename) {
+  return compile.call(this, content.split('evalProgram("return " + program').join('evalProgram("return (" + program + "\\n)"'), filename);
+};
