@@ -38,6 +38,7 @@ namespace SelvaTro.Tests
             ConfigFile.LoadFile(Path.Combine(Folder, "SelvaTro.ini"));
             ConfigFile.LogActive = true;
             ConfigFile.UsePrepress = 2;
+            ConfigFile.NameFormat4DB = 0;
             foreach (string db in new[] { CouchDB.SlicedJobsName, "inkzone-prepress", "inkzone-prepress-2", "inkzone-commands" })
                 Request("DELETE", "/" + db);
             Run("bash", Path.Combine(RepoRoot(), "stubs", "couchdb", "setup.sh") + " 1 2");
