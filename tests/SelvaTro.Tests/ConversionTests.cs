@@ -31,6 +31,7 @@ namespace SelvaTro.Tests
         [Fact]
         public void Mode2_StoresSheetWithUnitsAndImages_MarksLogAndDeletesJob()
         {
+            Request("PUT", "/inkzone-calibration-curves/p185", "{\"name\":\"PANTONE 185 C\",\"rgb\":[228,0,43]}");
             new SlicedJob("J2").AddSeparation("front", "Cyan", 0, 20, 50, 100).AddSeparation("front", "PANTONE 185 C", 10, 0, 0, 0).Put();
 
             Convert();
@@ -42,6 +43,7 @@ namespace SelvaTro.Tests
             Assert.Equal("10.000,0.000,0.000,0.000", Zones(units[1]));
             Assert.Equal(new[] { 0.0, 152, 219 }, units[0]["rgb"].Select(v => (double)v));
             Assert.Equal(new[] { 1.0, 0, 0, 0 }, units[0]["cmyk"].Select(v => (double)v));
+            Assert.Equal(new[] { 228.0, 0, 43 }, units[1]["rgb"].Select(v => (double)v));
             Assert.Equal(new[] { "j2_front.png", "j2_front_cyan.png", "j2_front_pantone185c.png" }, ((JObject)sheet["_attachments"]).Properties().Select(p => p.Name).OrderBy(n => n));
             Assert.Equal("EndClient", (string)Get(Sliced, "Log_J2")["status"]);
             Assert.Contains("not_found", Request("GET", "/" + Sliced + "/J2"));

@@ -39,7 +39,7 @@ namespace SelvaTro.Tests
             ConfigFile.LogActive = true;
             ConfigFile.UsePrepress = 2;
             ConfigFile.NameFormat4DB = 0;
-            foreach (string db in new[] { CouchDB.SlicedJobsName, "inkzone-prepress", "inkzone-prepress-2", "inkzone-commands" })
+            foreach (string db in new[] { CouchDB.SlicedJobsName, "inkzone-prepress", "inkzone-prepress-2", "inkzone-commands", "inkzone-calibration-curves" })
                 Request("DELETE", "/" + db);
             Run("bash", Path.Combine(RepoRoot(), "stubs", "couchdb", "setup.sh") + " 1 2");
             CouchDB.CreateDB(Couch + "/" + CouchDB.SlicedJobsName);
