@@ -250,6 +250,8 @@ namespace SelvaTro.Classes
                         if (pdf4preview.TimeExpire() == 0)
                         {
                             pdf4preview.ChangeJobLogStatusFromServer("EndError", "Expire time for waiting a matching job!");
+                            // The caller marks the log again from Error: keep it EndError.
+                            Error = "Expire time for waiting a matching job!";
                             CouchDB.DeleteJob(
                                 CouchDB.enumTypeConnection.Server,
                                 CouchDB.enumTypeDB.SlicedJobs,
@@ -372,7 +374,7 @@ namespace SelvaTro.Classes
         /// NameFormat4DB picks the suffix added to the job name, which becomes the document _id;
         /// any other value leaves the name as it is.
         /// </summary>
-        private void ChangeJobNameFormat(ref PPF myPPF)
+        internal static void ChangeJobNameFormat(ref PPF myPPF)
         {
             if (myPPF == null) return;
             try

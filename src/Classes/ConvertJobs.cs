@@ -117,12 +117,11 @@ namespace SelvaTro.Classes
         private void StartThread_PDF4Preview(string _jobName)
         {
             ConvertPDF4Preview pdf4preview = new ConvertPDF4Preview(_jobName);
-            // The job stays on the server until InsertPreview succeeds. On failure it is removed
-            // with "EndError" only once TimeExpire returns 0, otherwise it waits for a later pass.
-            if (pdf4preview.InsertPreview())
+            // The job stays on the server until the preview is inserted (InsertPreview in mode 1,
+            // InsertPreview2 in mode 2). On failure it is removed with "EndError" only once
+            // TimeExpire returns 0, otherwise it waits for a later pass.
+            if (ConfigFile.UsePrepress == 2 ? pdf4preview.InsertPreview2() : pdf4preview.InsertPreview())
             {
-                pdf4preview.InsertPreview2();
-
                 pdf4preview.ChangeJobLogStatusFromServer("EndClient", "");
                 SelvaTro.DataBase.CouchDB.DeleteJob(SelvaTro.DataBase.CouchDB.enumTypeConnection.Server, SelvaTro.DataBase.CouchDB.enumTypeDB.SlicedJobs, _jobName, false);
             }

@@ -26,6 +26,8 @@ http.Server.prototype.emit = function (event, req, res) {
   }
   if (event === 'request') {
     delete req.headers.authorization; // (1) Basic auth gets 401 in admin party: drop it
+    // (8) CouchDB reads '+' in the path as a space (the app form-encodes some ids): do the same
+    req.url = req.url.replace(/^[^?]*/, (path) => path.replace(/\+/g, '%20'));
     const parts = req.url.split('?')[0].split('/').filter(Boolean);
     if (req.method === 'PUT' && parts.length === 2 && parts[1] === '_revs_limit') { // (4) not implemented
       req.resume();
