@@ -22,6 +22,11 @@ namespace SelvaTro.Classes
         {
             ConvertedImage = InsertLines(_image, _slicePixelWidth, 3);
         }
+        // Tints the image itself from white to the colour; Dispose frees it.
+        public InsertSliceLinesInPicture(MagickImage _image, ColorRGB _color)
+        {
+            ConvertedImage = ChangeImage(_image, _color);
+        }
         public void Dispose()
         {
             this.ConvertedImage.Dispose();
