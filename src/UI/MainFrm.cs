@@ -743,6 +743,7 @@ namespace SelvaTro.UI
             btnSettings.Image = Resources.config_selected;
             pctTitle.Image = Resources.config;
             lblTitle.Text = "Setup";
+            FillLanguage();
             // Passes CheckLicStatus as a delegate so the settings page can check the license again
             // after changes.
             LoadMain(new SettingsFrm(this.CheckLicStatus));
@@ -754,6 +755,7 @@ namespace SelvaTro.UI
             btnOpen.Image = Resources.open_selected;
             pctTitle.Image = Resources.open;
             lblTitle.Text = "Job list";
+            FillLanguage();
             LoadMain(new HistoryList());
         }
 
