@@ -83,13 +83,13 @@ namespace SelvaTro.Tests
         public void Settings_SaveWritesTheIniKeepsAnEmptiedAddressAndChecksTheLicenceOnce()
         {
             ConfigFile.IsServerLocal = false;
-            ConfigFile.ServerIPAddress = "10.1.2.3";
+            ConfigFile.ServerIPAddress = "plotserver";
             string xmlFolder = Path.Combine(Folder, "xml");
             int calls = 0;
             using (SettingsFrm page = new SettingsFrm(onlyDongle => { calls++; return 0; }))
             {
                 page.Show();
-                Assert.Equal("10.1.2.3", Control<TextBox>(page, "txtServerIP").Text);
+                Assert.Equal("plotserver", Control<TextBox>(page, "txtServerIP").Text);
                 Control<TextBox>(page, "txtServerIP").Text = "";
                 Control<CheckBox>(page, "chkSaveXML").Checked = true;
                 Control<TextBox>(page, "txtXMLPath").Text = xmlFolder;
@@ -98,7 +98,7 @@ namespace SelvaTro.Tests
             }
 
             string ini = File.ReadAllText(Path.Combine(Folder, "SelvaTro.ini"));
-            foreach (string line in new[] { "LOCALSERVER=0", "SERVERIPADDRESS=10.1.2.3", "XMLOUTPUT=1", "XMLOUTPUTPATH=" + xmlFolder, "PLATEWIDTH=700" })
+            foreach (string line in new[] { "LOCALSERVER=0", "SERVERIPADDRESS=plotserver", "XMLOUTPUT=1", "XMLOUTPUTPATH=" + xmlFolder, "PLATEWIDTH=700" })
                 Assert.Contains(line + "\r\n", ini);
             Assert.Equal(1, calls);
         }
