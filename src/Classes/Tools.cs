@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -77,34 +76,23 @@ namespace SelvaTro.Classes
                 DateTime.Now.ToString("s"), _installationType, _message);
         }
 
+        // Stand-in for the encoding in which the plot server (and a client with a dongle) writes
+        // its licence records; that encoding is not rebuilt here. The readers below never read a
+        // record: every ref value stays as it was, so a record's validity stays 0 and no record
+        // passes the licence check.
+
         /// <summary>
-        /// Reads a licence record written by the plot server.
+        /// Reads a licence record written by the plot server (stand-in: reads nothing).
         /// </summary>
         public static void dngL(string _value, ref int _server, ref int _valid, ref int _dongle, ref DateTime _until, ref DateTime _creationDng, ref DateTime _creationRecord, ref string _message, ref int _installationType)
         {
-            ReadRecord(_value, ref _server, ref _valid, ref _dongle, ref _until, ref _creationDng, ref _creationRecord, ref _message, ref _installationType);
         }
 
         /// <summary>
-        /// Reads a licence record written by a client (see dngL above).
+        /// Reads a licence record written by a client (stand-in: reads nothing).
         /// </summary>
         public static void dngL_client(string _value, ref int _server, ref int _valid, ref int _dongle, ref DateTime _until, ref DateTime _creationDng, ref DateTime _creationRecord, ref string _message, ref int _installationType)
         {
-            ReadRecord(_value, ref _server, ref _valid, ref _dongle, ref _until, ref _creationDng, ref _creationRecord, ref _message, ref _installationType);
-        }
-
-        private static void ReadRecord(string _value, ref int _server, ref int _valid, ref int _dongle, ref DateTime _until, ref DateTime _creationDng, ref DateTime _creationRecord, ref string _message, ref int _installationType)
-        {
-            string[] parts = _value.Split(new char[] { '|' }, 8);
-            if (parts.Length != 8) return;
-            _server = parts[0].ToInt();
-            _valid = parts[1].ToInt();
-            _dongle = parts[2].ToInt();
-            _until = DateTime.Parse(parts[3], CultureInfo.InvariantCulture);
-            _creationDng = DateTime.Parse(parts[4], CultureInfo.InvariantCulture);
-            _creationRecord = DateTime.Parse(parts[5], CultureInfo.InvariantCulture);
-            _installationType = parts[6].ToInt();
-            _message = parts[7];
         }
         #endregion
     }

@@ -87,8 +87,11 @@ namespace SelvaTro.Tests
         }
 
         [Fact]
-        public void Licence_WithoutDongleOrRecords_IsNotUsable()
+        public void Licence_WithoutDongle_IsNotUsable_EvenWithReadableRecords()
         {
+            foreach (string record in new[] { "plotdngs", "plotdngc" })
+                Request("PUT", "/" + CouchDB.SlicedJobsName + "/_local/" + record, "{\"value\": \"" + (record == "plotdngs" ? "0" : "1")
+                    + "|9|77|2030-01-01T00:00:00|2020-01-01T00:00:00|" + DateTime.Now.ToString("s") + "|1|Permanent\"}");
             List<string> status = License.License.GetStatus(false);
 
             Assert.Equal(5, status.Count);
