@@ -477,9 +477,9 @@ namespace SelvaTro.Classes
         private List<Unit> GetUnits(Side side)
         {
             List<Unit> Units = new List<Unit>();
-            // A side without separations gives an empty list, which leaves previewfront or
-            // previewback unset and skips that side in the XML.
-            if (side.separations == null) return Units;
+            // A missing side, or one without separations, gives an empty list, which leaves
+            // previewfront or previewback unset and skips that side in the XML.
+            if (side?.separations == null) return Units;
 
             stTargets Targets = new stTargets();
             string jStr = "";            

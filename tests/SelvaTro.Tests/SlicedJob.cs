@@ -93,8 +93,9 @@ namespace SelvaTro.Tests
                 separations.ForEach(s => composite.Composite(s, CompositeOperator.Multiply));
                 Images[string.Format("{0}_{1}.png", Id, side)] = composite;
             }
-            if (Sides.Front.separations.Count == 0) Sides.Front.separations = null;
-            if (Sides.Back.separations.Count == 0) Sides.Back.separations = null;
+            // A side without separations is left out (null): a one-sided job.
+            if (Sides.Front.separations.Count == 0) Sides.Front = null;
+            if (Sides.Back.separations.Count == 0) Sides.Back = null;
 
             JObject attachments = new JObject
             {
