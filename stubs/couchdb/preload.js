@@ -1,5 +1,5 @@
 // preload.js: part of a stand-in for CouchDB (pouchdb-server 4.2.0 from npm), loaded with `node -r ./preload.js`.
-// It fixes the faults of the stock server that SelvaTro's HTTP calls hit (see /work/shared/NOTES.md).
+// It fixes the faults of the stock server that SelvaTro's HTTP calls hit; each is numbered below.
 'use strict';
 const http = require('http');
 
