@@ -11,7 +11,6 @@ namespace SelvaTro.Classes
     {
         public string _id { get; set; }
         public string JobName { get; set; }
-        public string TypeDoc { get; set; }
         /// <summary>
         /// The input the job was sliced from: "PPF", "PDF" or "preview".
         /// </summary>
