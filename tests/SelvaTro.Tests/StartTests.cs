@@ -34,7 +34,7 @@ namespace SelvaTro.Tests
                     string log = Path.Combine(app, "Logs", DateTime.Now.ToString("yyyyMMdd") + "_log.txt");
                     Assert.True(WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("status False from init")));
                     Assert.Contains("check lstatus 0-", File.ReadAllText(log));
-                    Assert.Contains("KEYSWIDTH=32.5", File.ReadAllText(Path.Combine(app, "SelvaTro.ini")));
+                    Assert.True(WaitFor(() => File.ReadAllText(Path.Combine(app, "SelvaTro.ini")).Contains("KEYSWIDTH=32.5")));
                     Assert.True(WaitFor(() => Request("GET", "/" + CouchDB.SlicedJobsName + "/_design/config").Contains("\"Jobs\"")));
                     Assert.False(process.HasExited);
                 }
