@@ -59,7 +59,7 @@ namespace SelvaTro.UI
 
         bool bConnectionSatus = false;
         /// <summary>
-        /// Set only when another copy of the process is already running, so MainFrm_FormClosed
+        /// Set only when another copy of the process is already running, so MainFrm_FormClosing
         /// exits without asking for confirmation.
         /// </summary>
         bool fromExceedLimit = false;
@@ -299,14 +299,18 @@ namespace SelvaTro.UI
         }
 
 
-        private void MainFrm_FormClosed(object sender, FormClosedEventArgs e)
+        private void MainFrm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // When the form closes for any reason other than a duplicate instance, the user must
-            // confirm in ConfirmExitFrm before the process is killed.
+            // confirm in ConfirmExitFrm before the process is killed. Cancel keeps the form open.
             if (fromExceedLimit ||
             new ConfirmExitFrm().ShowDialog() == DialogResult.OK)
             {
                 quitToolStripMenuItem_Click(null, EventArgs.Empty);
+            }
+            else
+            {
+                e.Cancel = true;
             }
         }
 
@@ -576,7 +580,7 @@ namespace SelvaTro.UI
         }
 
         /// <summary>
-        /// Kills the current process right away, so no FormClosed handler or config save runs
+        /// Kills the current process right away, so no FormClosing handler or config save runs
         /// afterwards.
         /// </summary>
         private void quitToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1255,7 +1259,7 @@ namespace SelvaTro.UI
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = appName;
             this.WindowState = FormWindowState.Minimized;
-            this.FormClosed += new FormClosedEventHandler(this.MainFrm_FormClosed);
+            this.FormClosing += new FormClosingEventHandler(this.MainFrm_FormClosing);
             this.Load += new EventHandler(this.MainFrm_Load);
             ((ISupportInitialize)(this.pctColorbar)).EndInit();
             this.panelClose.ResumeLayout(false);

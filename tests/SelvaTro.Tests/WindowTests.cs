@@ -80,6 +80,21 @@ namespace SelvaTro.Tests
         }
 
         [Fact]
+        public void MainWindow_CloseCancelledInTheConfirmation_StaysOpen()
+        {
+            using (MainFrm window = new MainFrm())
+            using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                // Its handle without Show: closing needs nothing of Load, which would start the whole program here.
+                _ = window.Handle;
+                answer.Tick += (s, e) => Application.OpenForms.OfType<ConfirmExitFrm>().FirstOrDefault()?.CancelButton.PerformClick();
+                answer.Start();
+                window.Close();
+                Assert.False(window.IsDisposed);
+            }
+        }
+
+        [Fact]
         public void Settings_SaveWritesTheIniKeepsAnEmptiedAddressAndChecksTheLicenceOnce()
         {
             ConfigFile.IsServerLocal = false;
