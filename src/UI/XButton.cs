@@ -28,6 +28,7 @@ namespace SelvaTro.UI
             // Padding.Left 3 put it at X = 5+32+4+3 = 44. With no image, the offset is 5 plus
             // spacing and padding.
             textRect.X += 5 + (this.Image == null ? 0 : this.Image.Width) + this.SpaceText2Image + this.Padding.Left;
+            textRect.Width -= textRect.X;
             textRect.Y = 10;
             using (var brush = new SolidBrush(this.ForeColor))
             {
