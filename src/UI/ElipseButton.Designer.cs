@@ -13,8 +13,12 @@ namespace SelvaTro.UI
             {
                 Radius = 90;
             }
-            GraphicsPath path = CreatePath(new Rectangle(3, 3, this.ClientSize.Width - 6, this.ClientSize.Height - 6), Radius, false);
-            this.Region = new Region(path);
+            using (GraphicsPath path = CreatePath(new Rectangle(3, 3, this.ClientSize.Width - 6, this.ClientSize.Height - 6), Radius, false))
+            {
+                Region oldRegion = this.Region;
+                this.Region = new Region(path);
+                oldRegion?.Dispose();
+            }
             base.OnPaint(pevent);
         }
 
