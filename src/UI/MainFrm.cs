@@ -383,7 +383,7 @@ namespace SelvaTro.UI
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                 {
                     WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden,
-                    FileName = strBatchFile + "\\",
+                    FileName = strBatchFile,
                     UseShellExecute = true,
                     Verb = "open"
                 });
