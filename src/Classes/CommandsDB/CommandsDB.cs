@@ -25,6 +25,7 @@ namespace SelvaTro.Classes.CommandsDB
         public CommandsDB()
         {
             mainThread = new Thread(ThreadCommands);
+            mainThread.IsBackground = true;
             mainThread.Start();
         }
 
@@ -41,6 +42,8 @@ namespace SelvaTro.Classes.CommandsDB
             // the current pass and its one-second sleep, not mid-request.
             while (RunThread) //#LOCK
             {
+                dynamic docTask = null;
+                int pp = 1;
                 try
                 {
                     dynamic res = JsonConvert.DeserializeObject(CouchDB.ReadCommandDocument(CouchDB.enumTypeConnection.Client, 1, lastSeq), Tools.jsonSettings);
@@ -59,12 +62,12 @@ namespace SelvaTro.Classes.CommandsDB
                             // "RebuildImage" are handled; other ids are skipped.
                             if ((data.Count() == 3) && (data[2] == "RebuildImage"))
                             {
-                                dynamic docTask = JsonConvert.DeserializeObject(CouchDB.Get_Couch_content(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.commands, id), Tools.jsonSettings);
+                                docTask = JsonConvert.DeserializeObject(CouchDB.Get_Couch_content(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.commands, id), Tools.jsonSettings);
 
                                 // A missing or unparsable prepress value selects mode 1, because
                                 // TryParse leaves pp at zero on failure and only 2 picks the
                                 // second mode.
-                                int pp = 1;
+                                pp = 1;
                                 if (docTask.prepress != null)
                                 {
                                     int.TryParse((string)docTask.prepress, out pp);
@@ -110,7 +113,14 @@ namespace SelvaTro.Classes.CommandsDB
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    // The command's sequence is already consumed, so a command whose handling threw
+                    // is answered here as failed, for the prepress mode it would have used.
+                    LogFiles.SaveLogFile(String.Format("Rebuild composition failed: {0}", ex.Message), LogFiles.enumSource.ComandsDB);
+                    if (docTask != null)
+                        CouchDB.WriteCommandDocument(CouchDB.enumTypeConnection.Client, Convert.ToString(docTask.job_name), pp == 2 ? 2 : 1, false);
+                }
                 // One-second pause between feed reads, even after an error, so a failing database
                 // is not hammered.
                 Thread.Sleep(1000);
