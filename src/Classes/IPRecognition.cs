@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using SelvaTro.Classes;
 
 namespace SelvaTro.Classes
@@ -30,13 +31,16 @@ namespace SelvaTro.Classes
                     strBroadcastingAdr = string.Join(".", _localIP);
                 }
                 Thread trd_press = new Thread(BroadCastingSend_Press_asyc);
+                trd_press.IsBackground = true;
                 trd_press.Start();
                 if (setIP == ConfigFile.LocalPC_IP || setIP == "localhost") { return; }
 
                 Thread trd_old = new Thread(BroadCastingSend_IP_asyc);
+                trd_old.IsBackground = true;
                 trd_old.Start(setIP);
 
                 Thread trd_rcv = new Thread(BroadCastingReceive_asyc);
+                trd_rcv.IsBackground = true;
                 trd_rcv.Start();
             }
         }
@@ -90,18 +94,19 @@ namespace SelvaTro.Classes
                 var socket = (UdpClient)ar.AsyncState;
 
                 socket.EndSend(ar);
-
-                messageSent = true;
             }
             catch { }
+            messageSent = true;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static void SendMessage(string message)
         {
             UdpClient socket = new UdpClient();
 
             byte[] msg = Encoding.ASCII.GetBytes(message);
 
+            messageSent = false;
             socket.BeginSend(msg, msg.Length, strBroadcastingAdr, localPort_snd, SendCallback, socket);
 
             while (!messageSent)
@@ -113,6 +118,7 @@ namespace SelvaTro.Classes
                 string _old = ConfigFile.ServerIPAddress;
                 if (!ConfigFile.IsServerLocal && !_old.StartsWith(strBroadcastingAdr.RemoveExtraEnd(".255")))
                 {
+                    messageSent = false;
                     socket.BeginSend(msg, msg.Length, _old, localPort_snd, SendCallback, socket);
                     while (!messageSent)
                     {
@@ -121,7 +127,7 @@ namespace SelvaTro.Classes
                 }
             }
             catch { }
-
+            socket.Close();
         }
 
         private static void BroadCastingSend_IP_asyc(object _oldIP)
@@ -180,6 +186,7 @@ namespace SelvaTro.Classes
             UdpState s = new UdpState();
             s.e = e;
             s.u = u;
+            messageReceived = false;
             u.BeginReceive(ReceiveCallback, s);
             while (!messageReceived)
             {
