@@ -34,7 +34,7 @@ namespace SelvaTro.Classes
 		/// <summary>
 		/// Maintain keypairs in a hashtable
 		/// </summary>
-		static Hashtable keyPairs = new Hashtable();
+		static Hashtable keyPairs = Hashtable.Synchronized(new Hashtable());
 
 
         // IZ Perfect Versions
@@ -99,8 +99,8 @@ namespace SelvaTro.Classes
 
         /// <summary>
         /// Polls the press connection file's write time once a second and rereads it when the time
-        /// changes. The loop never ends, and an exception skips the sleep, so a persistent error
-        /// retries at once and logs on every pass.
+        /// changes. The loop never ends; the time is kept only after a read that did not throw, so
+        /// a file another program still holds is read again on the next pass.
         /// </summary>
         static void ThreadFilesChanges()
         {
@@ -115,24 +115,25 @@ namespace SelvaTro.Classes
                     time = File.GetLastWriteTime(strPressConnectionPath);
                     if (time1 != time)
                     {
-                        time1 = time;
                        ReadPressConnectionFile();
+                        time1 = time;
 
                     }
-                    Thread.Sleep(1000);
                 }
                 catch (Exception e)
                 {
                     LogFiles.SaveLogFile("Failed PPF thread: " + e.Message, 1);
                 }
+                Thread.Sleep(1000);
 
             }
         }
         public static void StartThreadForFiles()
         {
-            // This is a foreground thread that never exits, so it keeps the process alive after
-            // the main form closes.
+            // A background thread, so its endless loop does not keep the process alive after the
+            // main form closes.
             Thread t = new Thread(ThreadFilesChanges);
+            t.IsBackground = true;
             t.Start();
         }
           
@@ -194,9 +195,8 @@ namespace SelvaTro.Classes
 									value = keyPair[1];
 								}
 								
-								// Add throws on a duplicate section and key, which aborts the
-								// whole load through the catch below.
-								keyPairs.Add(sp, value);
+								// A section and key given twice keeps the last value.
+								keyPairs[sp] = value;
 							}
 						}
                         line = tr.ReadLine();
@@ -254,9 +254,9 @@ namespace SelvaTro.Classes
             int _return = 0;
             if (keyPairs.ContainsKey(sp))
             {
-                // An unparsable value gives 0, not the default, because TryParse sets the out
-                // value to 0 on failure.
-                Int32.TryParse((String)keyPairs[sp],  out _return);
+                // An empty or unparsable value gives the default.
+                if (!Int32.TryParse((String)keyPairs[sp],  out _return))
+                    _return = Default;
 
             }
             else
@@ -276,8 +276,9 @@ namespace SelvaTro.Classes
             {
                 // Parses with the current culture, while SaveFile writes with the same culture; a
                 // file moved between locales with different decimal separators can read back wrong
-                // or as 0.
-                Double.TryParse((String)keyPairs[sp], out _return);
+                // or as the default, which an empty or unparsable value also gives.
+                if (!Double.TryParse((String)keyPairs[sp], out _return))
+                    _return = Default;
 
             }
             else
@@ -406,8 +407,8 @@ namespace SelvaTro.Classes
             strText += string.Format("{0}={1}\r\n", m_const.XMLOUTPUTPATH, SaveXMLPath);
 
 
-            // The number is appended with no key and no line break, so on the next load it merges
-            // into the last line's value.
+            // The number goes on a line of its own after the last setting, with no key; the next
+            // load keeps it as a key with no value, which no setting reads.
             if (NameFormat4DB > 0)
             {
                 strText += NameFormat4DB.ToString();
@@ -418,9 +419,8 @@ namespace SelvaTro.Classes
 			{
 				// Overwrites the file from LoadFile's last path; if LoadFile was never called the
 				// path is empty and the constructor throws.
-				StreamWriter tout = new StreamWriter(m_strCfgPathFile);
-				tout.Write(strText);
-				tout.Close();
+				using (StreamWriter tout = new StreamWriter(m_strCfgPathFile))
+					tout.Write(strText);
 			}
             catch (Exception e)
             {
