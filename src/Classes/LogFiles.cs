@@ -107,13 +107,11 @@ namespace SelvaTro.Classes
 
             lock (csFileLock)
             {
-                StreamWriter tout;
                 // Open our file here
                 try
                 {
-                    tout = new StreamWriter(_path, true);
-                    tout.Write(_content);
-                    tout.Close();
+                    using (StreamWriter tout = new StreamWriter(_path, true))
+                        tout.Write(_content);
                 }
                 catch (Exception e)
                 {
