@@ -654,7 +654,7 @@ namespace SelvaTro.Classes
                             // Non-sheet previews are scaled to the total key width in pixels, with
                             // height kept in proportion, and that size is kept as the plate image
                             // size.
-                            converted.Scale((uint)(KeyWidth * Keys), 0);
+                            converted.Scale((uint)(key_width * Keys), 0);
                             myPPF.OriginalImageWidth4Plate = converted.Width;
                             myPPF.OriginalImageHeight4Plate = converted.Height;
                             myPPF.OriginalImageKeyWidth = key_width;

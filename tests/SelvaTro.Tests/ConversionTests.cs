@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using ImageMagick;
 using Newtonsoft.Json.Linq;
 using SelvaTro.Classes;
 using SelvaTro.DataBase;
@@ -84,6 +85,21 @@ namespace SelvaTro.Tests
             Assert.Single(Directory.GetFiles(Folder, "*_J3_1.xml"));
             Assert.Equal("EndClient", (string)Get(Sliced, "Log_J3")["status"]);
             Assert.Contains("not_found", Request("GET", "/" + Sliced + "/J3"));
+        }
+
+        [Fact]
+        public void PlateLayout_ImageScaledToTheKeysInPixels_InkStaysInItsZone()
+        {
+            new SlicedJob("J6", "PPF", 5).AddSeparation("front", "Cyan", 100, 0, 0, 0).Put();
+
+            Convert();
+
+            // 127 dpi: a key is 50 pixels; the 200x500 image sits bottom-centre on the 745x605 plate, 5 pixels up.
+            using (MagickImage image = new MagickImage(GetAttachment("inkzone-prepress-2", "J6✔️s:F✔️n:1", "j6_front_cyan.png")))
+            {
+                Assert.Equal(0, image.GetPixels().GetPixel(272 + 25, 550).ToColor().R);
+                Assert.Equal(255, image.GetPixels().GetPixel(272 + 75, 550).ToColor().R);
+            }
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace SelvaTro.Tests
     /// <summary>
     /// A sliced job as the plot server leaves it in inkzone_sliced_jobs: the job document, its
     /// log "Log_&lt;id&gt;" with status EndServer, sides.zip (entry "sides") and the PNGs. Images are
-    /// 1 pixel per millimetre (25.4 dpi), 10 pixels a key, 100 pixels high.
+    /// 40 x 100 mm, 4 keys of 10 mm, at pixelsPerMm pixels per millimetre (1: 25.4 dpi, 5: 127 dpi).
     /// </summary>
     class SlicedJob
     {
@@ -24,10 +24,12 @@ namespace SelvaTro.Tests
         public JObject Document;
         public Sides_db Sides = new Sides_db { Front = new Side(), Back = new Side() };
         public Dictionary<string, MagickImage> Images = new Dictionary<string, MagickImage>();
+        readonly int Px;
 
-        public SlicedJob(string id, string inputType = "PPF")
+        public SlicedJob(string id, string inputType = "PPF", int pixelsPerMm = 1)
         {
             Id = id;
+            Px = pixelsPerMm;
             Document = new JObject
             {
                 ["_id"] = id,
@@ -39,7 +41,7 @@ namespace SelvaTro.Tests
                 ["Side"] = "Front",
                 ["Date"] = DateTime.Now.ToString("s"),
                 ["Keys"] = Keys,
-                ["resolution"] = new JArray(25, 25),
+                ["resolution"] = new JArray((int)(25.4 * Px), (int)(25.4 * Px)),
                 ["size"] = new JArray(Keys * KeyWidth, Height),
                 ["Config"] = JObject.FromObject(new SelvaTro.Models.FromServer.Config { id = "cfg", input_format = inputType, calculate_coverage = true }),
             };
@@ -62,18 +64,18 @@ namespace SelvaTro.Tests
         /// </summary>
         public SlicedJob AddSeparation(string side, string name, params double[] keyCoverage)
         {
-            Separation separation = new Separation { Name = name, ImageWidth = Keys * KeyWidth, ImageHeight = Height, ImageResolutionWidth = 25.4 };
-            for (int x = 0; x < Keys * KeyWidth; x++)
-                separation.Slices.Add(new Slice { coverage = Enumerable.Repeat(keyCoverage[x / KeyWidth], Height).ToList() });
+            Separation separation = new Separation { Name = name, ImageWidth = Keys * KeyWidth * Px, ImageHeight = Height * Px, ImageResolutionWidth = 25.4 * Px };
+            for (int x = 0; x < Keys * KeyWidth * Px; x++)
+                separation.Slices.Add(new Slice { coverage = Enumerable.Repeat(keyCoverage[x / KeyWidth / Px], Height * Px).ToList() });
             (side == "front" ? Sides.Front : Sides.Back).separations.Add(separation);
 
-            MagickImage image = new MagickImage(MagickColors.White, Keys * KeyWidth, Height);
+            MagickImage image = new MagickImage(MagickColors.White, (uint)(Keys * KeyWidth * Px), (uint)(Height * Px));
             for (int k = 0; k < Keys; k++)
             {
-                int inked = (int)Math.Round(KeyWidth * keyCoverage[k] / 100);
+                int inked = (int)Math.Round(KeyWidth * Px * keyCoverage[k] / 100);
                 if (inked > 0)
-                    using (MagickImage ink = new MagickImage(MagickColors.Black, (uint)inked, Height))
-                        image.Composite(ink, k * KeyWidth, 0, CompositeOperator.Over);
+                    using (MagickImage ink = new MagickImage(MagickColors.Black, (uint)inked, (uint)(Height * Px)))
+                        image.Composite(ink, k * KeyWidth * Px, 0, CompositeOperator.Over);
             }
             Images[string.Format("{0}_{1}_{2}.png", Id, side, Tools.GetCode(name))] = image;
             return this;
@@ -89,7 +91,7 @@ namespace SelvaTro.Tests
             {
                 var separations = Images.Where(i => i.Key.StartsWith(Id + "_" + side + "_")).Select(i => i.Value).ToList();
                 if (separations.Count == 0) continue;
-                MagickImage composite = new MagickImage(MagickColors.White, Keys * KeyWidth, Height);
+                MagickImage composite = new MagickImage(MagickColors.White, (uint)(Keys * KeyWidth * Px), (uint)(Height * Px));
                 separations.ForEach(s => composite.Composite(s, CompositeOperator.Multiply));
                 Images[string.Format("{0}_{1}.png", Id, side)] = composite;
             }
