@@ -789,9 +789,9 @@ namespace SelvaTro.Classes
         {
             var PrintStart = PrepressLayout == "sheet" ? CutOffBottom : this.PrintStart;
             PrintStart = ExtendedMethods.MmToPixel(PrintStart, myPPF.FirstDPI);
-            // The tail length uses the print start even for sheet layouts and subtracts millimetre
-            // values from the height in pixels before converting.
-            var EndPrintLenght = ExtendedMethods.MmToPixel(_im.Height - PrintHeight - this.PrintStart, myPPF.FirstDPI);
+            // The tail is what lies above the print height and the print start (the cut-off bottom
+            // for sheet layouts, as in the coverage), all in pixels.
+            var EndPrintLenght = _im.Height - ExtendedMethods.MmToPixel(PrintHeight, myPPF.FirstDPI) - PrintStart;
             // A negative tail is clamped to 0 so nothing is cropped from the top.
             if (EndPrintLenght < 0) EndPrintLenght = 0;
             if (PrintStart > 0 && _im.Height > PrintStart)

@@ -41,7 +41,7 @@ namespace SelvaTro.Classes
                 imageHeight = (imageHeight * keyW) / imageWidth;
             }
 
-            this.offsetTop = ExtendedMethods.MmToPixel(imageHeight - _printHeight - _printStart, _dpi) / sliceDivision;
+            this.offsetTop = (imageHeight - ExtendedMethods.MmToPixel(_printHeight, _dpi) - ExtendedMethods.MmToPixel(_printStart, _dpi)) / sliceDivision;
             this.offsetBottom = ExtendedMethods.MmToPixel(_printStart, _dpi) / sliceDivision;
             this.expectedHeight = _printHeight;
 

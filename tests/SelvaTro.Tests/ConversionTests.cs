@@ -103,6 +103,21 @@ namespace SelvaTro.Tests
         }
 
         [Fact]
+        public void SheetTallerThanThePrintHeight_ImageAndCoverageCutToIt()
+        {
+            ConfigFile.PrepressLayout = "sheet";
+            ConfigFile.PrintHeight = 60;
+            new SlicedJob("J7", "PPF", 5).AddSeparation("front", "Cyan", 100, 0, 0, 0).Put();
+
+            Convert();
+
+            // 60 of the 100 mm (300 of 500 rows at 127 dpi) are printed.
+            Assert.Equal("60.000,0.000,0.000,0.000", Zones(Get("inkzone-prepress-2", "J7✔️s:F✔️n:1")["units"][0]));
+            using (MagickImage image = new MagickImage(GetAttachment("inkzone-prepress-2", "J7✔️s:F✔️n:1", "j7_front_cyan.png")))
+                Assert.Equal(300u, image.Height);
+        }
+
+        [Fact]
         public void JobsThatCannotConvert_EndWithTheirError_OrWaitForTheirLog()
         {
             new SlicedJob("NoSeparations").Put();
