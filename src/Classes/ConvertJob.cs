@@ -864,8 +864,8 @@ namespace SelvaTro.Classes
                 jobImage.Write(Path.Combine(_folderPath, images_file_name));
             }
 
-            // Join on a null resolution list gives an empty string, so ?? is never reached.
-            resolution_str = string.Join(" ", JobConverted.resolution) ?? "";
+            // A job without a resolution list gets an empty resolution.
+            resolution_str = string.Join(" ", JobConverted.resolution ?? new List<int>());
             size_str = string.Format("{0} {1}", jobImage.Width, jobImage.Height);
             keyWidth_str = _keyWidth.ToString();
 

@@ -88,6 +88,20 @@ namespace SelvaTro.Tests
         }
 
         [Fact]
+        public void XmlOutput_JobWithoutResolution_WritesAnEmptyResolution()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            SlicedJob job = new SlicedJob("J4").AddSeparation("front", "Cyan", 10, 10, 10, 10);
+            job.Document.Remove("resolution");
+            job.Put();
+
+            Convert();
+
+            Assert.Contains("<Preview Resolution=\"\"/>", File.ReadAllText(Path.Combine(Folder, "J4_Front_1.xml")));
+        }
+
+        [Fact]
         public void PlateLayout_ImageScaledToTheKeysInPixels_InkStaysInItsZone()
         {
             new SlicedJob("J6", "PPF", 5).AddSeparation("front", "Cyan", 100, 0, 0, 0).Put();
