@@ -67,9 +67,10 @@ namespace SelvaTro.Classes
                 //Calculating the keys values.
                 CalculateCoverageForKeys();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
+                // The caller ends the job with this error instead of storing incomplete key values.
+                throw;
             }
         }
         private void CropImageByHeight(double expectedHeight, double _dpi)
