@@ -189,7 +189,8 @@ namespace SelvaTro.Classes
             {
                 startkey = key * keyWidth;
                 endkey = (key + 1) * keyWidth;
-                List<Slice> sList = SliceList.FindAll(el => (el.startPoint > startkey && el.startPoint < endkey) || (el.endPoint > startkey && el.endPoint < endkey));
+                // Every slice that overlaps the key, also one that aligns with it or spans it.
+                List<Slice> sList = SliceList.FindAll(el => el.startPoint < endkey && el.endPoint > startkey);
                 double sum = sList.Sum(s => s.coverage == null || s.coverage.Count == 0 ? 0 : s.coverage.Average());
                 int SliceMax = sList.Max(el => el.coverage == null ? 0 : el.coverage.Count);
                 this.KeyValues.Add(sum / sList.Count);
