@@ -77,7 +77,7 @@ namespace SelvaTro.Classes
                     string _color = currColor.Replace(" ", "").ToUpper();
                     _color = RemoveEndStringTillNumber(_color);
 
-                    stTarget _closestColor = targets.rows.OrderByDescending(x => CalculateSimilarity(x.key, _color)).First();
+                    stTarget _closestColor = (targets.rows ?? new List<stTarget>()).OrderByDescending(x => CalculateSimilarity(x.key, _color)).FirstOrDefault();
 
                     if (IsDieCuttingColor(_color, diecutting, ref _cymkNotFound, ref _rgbNotFound))
                     {
@@ -87,7 +87,7 @@ namespace SelvaTro.Classes
                     else
                     {
                         double _similarity = CalculateSimilarity(_closestColor.key, _color);
-                        if (_closestColor.value.Length == 3 && _similarity > 0.5)
+                        if (_closestColor.value?.Length == 3 && _similarity > 0.5)
                         {
                             this.RGBColor[0] = _closestColor.value[0].ToString();
                             this.RGBColor[1] = _closestColor.value[1].ToString();
