@@ -157,13 +157,14 @@ namespace SelvaTro.Classes
         /// </summary>
         private void ThreadConvertJob(Object data)
         {
+            ConvertJob convertJob = null;
             try
             {
                 stThreadParam param = (stThreadParam)data;
                 // Type 0 reports the start of a job and type 1 its end; type 1 is skipped if any
                 // step throws.
                 AddProgress(0, param.JobName);
-                ConvertJob convertJob = new ConvertJob(param.JobName, param.Keys, param.KeyWidth, param.PrintStart, param.CutOffBottom, param.PrintHeight, param.PrepressLayout);
+                convertJob = new ConvertJob(param.JobName, param.Keys, param.KeyWidth, param.PrintStart, param.CutOffBottom, param.PrintHeight, param.PrepressLayout);
                 if( ConfigFile.IsSaveXML)
                 {
                     convertJob.Save_XML_PNG(ConfigFile.SaveXMLPath, param.KeyWidth);
@@ -182,15 +183,16 @@ namespace SelvaTro.Classes
                         SelvaTro.DataBase.CouchDB.DeleteJob(SelvaTro.DataBase.CouchDB.enumTypeConnection.Server, SelvaTro.DataBase.CouchDB.enumTypeDB.SlicedJobs, param.JobName, false);
                     }
                 }
-                // dispose convertJob in all cases
-                convertJob.Dispose();
-
-
                 AddProgress(1, param.JobName);
             }
             catch (Exception exp)
             {
                 LogFiles.SaveLogFile(String.Format("Failed convert job {0}", exp.Message), 1);
+            }
+            finally
+            {
+                // dispose convertJob in all cases
+                convertJob?.Dispose();
             }
         }
     }
