@@ -140,16 +140,22 @@ namespace SelvaTro.Classes
                         im.Image.Density = new Density(myPPF.resolution[0]);
 
                     string tempFile = Path.GetTempFileName();
-                    im.Image.Write(tempFile, MagickFormat.Png);
-                    byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
-                    var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.finalJob, JobConverted._id, im.Name, defaultView_bytes);
-                    // The returned URL of the last image whose name ends in FRONT or BACK becomes
-                    // the preview link.
-                    if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") || 
-                        Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
-                    )
-                        JobPreviewURL = result;
-                    File.Delete(tempFile);
+                    try
+                    {
+                        im.Image.Write(tempFile, MagickFormat.Png);
+                        byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
+                        var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.finalJob, JobConverted._id, im.Name, defaultView_bytes);
+                        // The returned URL of the last image whose name ends in FRONT or BACK becomes
+                        // the preview link.
+                        if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") || 
+                            Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
+                        )
+                            JobPreviewURL = result;
+                    }
+                    finally
+                    {
+                        File.Delete(tempFile);
+                    }
                 }
             }
             return JobPreviewURL;
@@ -201,15 +207,21 @@ namespace SelvaTro.Classes
                     foreach (var im in ListImages)
                     {
                         string tempFile = Path.GetTempFileName();
-                        im.Image.Write(tempFile, MagickFormat.Png);
-                        byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
-                        string imagename = im.Name;
-                        var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, imagename, defaultView_bytes);
-                        if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") ||
-                            Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
-                        )
-                            JobPreviewURL = result;
-                        File.Delete(tempFile);
+                        try
+                        {
+                            im.Image.Write(tempFile, MagickFormat.Png);
+                            byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
+                            string imagename = im.Name;
+                            var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, imagename, defaultView_bytes);
+                            if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") ||
+                                Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
+                            )
+                                JobPreviewURL = result;
+                        }
+                        finally
+                        {
+                            File.Delete(tempFile);
+                        }
                     }
                 });
             }
