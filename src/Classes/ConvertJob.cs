@@ -580,8 +580,8 @@ namespace SelvaTro.Classes
         /// <param name="diecutting">List<stDiecuttingColor></param>
         private void GetViewColors(string json, ref List<stTransparentColor> transparent, ref List<stDiecuttingColor> diecutting)
         {
-            // Any failure in parsing is swallowed, leaving the lists with whatever was added
-            // before the error.
+            // A failure in parsing goes to the caller, which logs it; the lists keep whatever was
+            // added before the error.
             try
             {
                 dynamic obj = JsonConvert.DeserializeObject(json, Tools.jsonSettings);
@@ -615,7 +615,10 @@ namespace SelvaTro.Classes
                     }
                 }
             }
-            catch { }
+            catch (Exception)
+            {
+                throw;
+            }
         }
 
         /// <summary>
