@@ -922,7 +922,7 @@ namespace SelvaTro.Classes
                 inkzoneprofileFrontNode.AppendChild(separation);
                 // sRGB parts are scaled from 0–255 to 0–1 with two decimals; for example 128
                 // becomes 0.5.
-                color += "<Color Name=\"" + JobConverted.front[x].name + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.front[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
             }
             for (int x = 0; x < JobConverted.back.Count; x++)
             {
@@ -939,7 +939,7 @@ namespace SelvaTro.Classes
                 separationValue.Value = typex;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileBackNode.AppendChild(separation);
-                color += "<Color Name=\"" + JobConverted.back[x].name + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.back[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
             }
 
             var sxml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<JMF SenderID=\"InkZone-Plot\" Version=\"1.2\" xmlns=\"http://www.CIP4.org/JDFSchema_1_1\">\n\t<Command ID=\"cmd.00039\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"InkZoneProfile\" JobID=\"#JobID#\">\n\t\t\t<InkZoneProfile ID=\"r0013\" Class=\"Parameter\" Locked=\"false\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side Separation\" DescriptiveName=\"#DescriptiveName#\" ZoneWidth=\"#ZoneWidth#\">\n\t\t\t\t<InkZoneProfile SignatureName=\"SIG1\">\n\t\t\t\t\t#InkZoneProfile#\n\t\t\t\t\t</InkZoneProfile>\n\t\t\t</InkZoneProfile>\n\t\t\t<ColorPool Class=\"Parameter\" ID=\"ColorPool\" DescriptiveName=\"Colors for the job\" Status=\"Available\">\n\t\t\t\t#ColorPool#\n\t\t\t</ColorPool>\n\t\t</ResourceCmdParams>\n\t</Command>\n\t<Command ID=\"cmd.00040\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"Preview\" JobID=\"#JobID#\">\n\t\t\t<Preview ID=\"r0012.2\" Class=\"Parameter\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side\" PreviewFileType=\"PNG\" DescriptiveName=\"png-Files for preview\" PreviewUsage=\"Viewable\">\n\t\t\t\t<Preview SignatureName=\"SIG1\">\n\t\t\t\t\t<Preview SheetName=\"S1\">\n\t\t\t\t\t\t<Preview Side=\"#SIDE#\" URL=\"http://www.cip4.org/#IMAGENAME#\"/>\n\t\t\t\t\t\t<Preview Resolution=\"#Resolution#\"/>\n\t\t\t\t\t\t<Preview Size=\"#SIZE#\"/>\n\t\t\t\t\t</Preview>\n\t\t\t\t</Preview>\n\t\t\t</Preview>\n\t\t</ResourceCmdParams>\n\t</Command>\n</JMF>\n";
