@@ -661,7 +661,8 @@ namespace SelvaTro.Classes
                     {
                         var xx = CouchDB.Get_Couch_Image(CouchDB.enumTypeConnection.Server, CouchDB.enumTypeDB.SlicedJobs, JobName, item.Name);
                         Bitmap myImage = (Bitmap)xx;
-                        var converted = new MagickImage(new MagickFactory().Image.Create(myImage));
+                        var converted = (MagickImage)new MagickFactory().Image.Create(myImage);
+                        myImage.Dispose();
                         // This reads ConfigFile.PrepressLayout, not the lower-cased PrepressLayout
                         // property, so the two can disagree in case or value.
                         if (ConfigFile.PrepressLayout != "sheet")
@@ -676,6 +677,7 @@ namespace SelvaTro.Classes
                         }
                         converted = ResizeImage(converted);
                         myImage = converted.ToBitmap();
+                        converted.Dispose();
                         // Names with more than two underscore parts are split as job_side_code,
                         // with the side and code picking the separation colour for the zone lines.
                         string[] Conversions = ((string)item.Name).Split('_');
@@ -752,6 +754,8 @@ namespace SelvaTro.Classes
                 MagickImage convertedPlate = new MagickImage(MagickColors.LightGray, (uint)Width, (uint)Height);
                 // The image sits 5 pixels above the plate's bottom edge, centred horizontally.
                 convertedPlate.Composite(image, Gravity.South, 0, 5);
+                // The plate replaces the image, which is freed.
+                image.Dispose();
                 return convertedPlate;
             }
             catch { }
@@ -813,8 +817,8 @@ namespace SelvaTro.Classes
             {
                 // The bottom region up to the print start is painted white, blanking it without
                 // changing the image size.
-                MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart));
-                _im.Composite(white, Gravity.South);
+                using (MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart)))
+                    _im.Composite(white, Gravity.South);
             }
             if (EndPrintLenght > 0 && _im.Height > EndPrintLenght)
             {
@@ -836,6 +840,7 @@ namespace SelvaTro.Classes
             {
                 MagickImage bground = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(CalculatedWidth), im.Height);
                 bground.Composite(im, Gravity.Center);
+                im.Dispose();
                 im = bground;
             }
         }
@@ -849,6 +854,7 @@ namespace SelvaTro.Classes
             {
                 MagickImage bground = new MagickImage(MagickColors.White, im.Width, (uint)PrintHeight.ToInt());
                 bground.Composite(im, Gravity.South);
+                im.Dispose();
                 im = bground;
             }
         }
