@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -888,7 +889,7 @@ namespace SelvaTro.Classes
             // A job without a resolution list gets an empty resolution.
             resolution_str = string.Join(" ", JobConverted.resolution ?? new List<int>());
             size_str = string.Format("{0} {1}", jobImage.Width, jobImage.Height);
-            keyWidth_str = _keyWidth.ToString();
+            keyWidth_str = _keyWidth.ToString(CultureInfo.InvariantCulture);
 
             XmlDocument xmlDoc = new XmlDocument();
             XmlNode inkzoneprofileNode = xmlDoc.CreateElement("InkZoneProfile");
@@ -919,16 +920,16 @@ namespace SelvaTro.Classes
                 separation.Attributes.Append(separationName);
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
                 typex = "";
-                // Each zone value gets three decimals separated by spaces, using the current
-                // culture's decimal mark.
+                // Each zone value gets three decimals separated by spaces, with a decimal point
+                // whatever the current culture.
                 for (int ii = 0; ii < JobConverted.front[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format("{0:F3}", (double)JobConverted.front[x].zonesettingsx_org[ii]));
+                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.front[x].zonesettingsx_org[ii]));
                 separationValue.Value = typex;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileFrontNode.AppendChild(separation);
                 // sRGB parts are scaled from 0–255 to 0–1 with two decimals; for example 128
                 // becomes 0.5.
-                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.front[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.front[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2).ToString(CultureInfo.InvariantCulture)).ToArray()) + "\"/>\n";
             }
             for (int x = 0; x < JobConverted.back.Count; x++)
             {
@@ -941,11 +942,11 @@ namespace SelvaTro.Classes
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
                 typex = "";
                 for (int ii = 0; ii < JobConverted.back[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format("{0:F3}", (double)JobConverted.back[x].zonesettingsx_org[ii]));
+                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.back[x].zonesettingsx_org[ii]));
                 separationValue.Value = typex;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileBackNode.AppendChild(separation);
-                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.back[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.back[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2).ToString(CultureInfo.InvariantCulture)).ToArray()) + "\"/>\n";
             }
 
             var sxml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<JMF SenderID=\"InkZone-Plot\" Version=\"1.2\" xmlns=\"http://www.CIP4.org/JDFSchema_1_1\">\n\t<Command ID=\"cmd.00039\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"InkZoneProfile\" JobID=\"#JobID#\">\n\t\t\t<InkZoneProfile ID=\"r0013\" Class=\"Parameter\" Locked=\"false\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side Separation\" DescriptiveName=\"#DescriptiveName#\" ZoneWidth=\"#ZoneWidth#\">\n\t\t\t\t<InkZoneProfile SignatureName=\"SIG1\">\n\t\t\t\t\t#InkZoneProfile#\n\t\t\t\t\t</InkZoneProfile>\n\t\t\t</InkZoneProfile>\n\t\t\t<ColorPool Class=\"Parameter\" ID=\"ColorPool\" DescriptiveName=\"Colors for the job\" Status=\"Available\">\n\t\t\t\t#ColorPool#\n\t\t\t</ColorPool>\n\t\t</ResourceCmdParams>\n\t</Command>\n\t<Command ID=\"cmd.00040\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"Preview\" JobID=\"#JobID#\">\n\t\t\t<Preview ID=\"r0012.2\" Class=\"Parameter\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side\" PreviewFileType=\"PNG\" DescriptiveName=\"png-Files for preview\" PreviewUsage=\"Viewable\">\n\t\t\t\t<Preview SignatureName=\"SIG1\">\n\t\t\t\t\t<Preview SheetName=\"S1\">\n\t\t\t\t\t\t<Preview Side=\"#SIDE#\" URL=\"http://www.cip4.org/#IMAGENAME#\"/>\n\t\t\t\t\t\t<Preview Resolution=\"#Resolution#\"/>\n\t\t\t\t\t\t<Preview Size=\"#SIZE#\"/>\n\t\t\t\t\t</Preview>\n\t\t\t\t</Preview>\n\t\t\t</Preview>\n\t\t</ResourceCmdParams>\n\t</Command>\n</JMF>\n";

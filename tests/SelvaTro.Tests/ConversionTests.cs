@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ImageMagick;
 using Newtonsoft.Json.Linq;
 using SelvaTro.Classes;
@@ -99,6 +101,22 @@ namespace SelvaTro.Tests
             Convert();
 
             Assert.Contains("<Preview Resolution=\"\"/>", File.ReadAllText(Path.Combine(Folder, "J4_Front_1.xml")));
+        }
+
+        [Fact]
+        public void XmlOutput_OnAGermanSystem_WritesNumbersWithDecimalPoints()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            new SlicedJob("J8").AddSeparation("front", "Cyan", 0, 20, 50, 100).Put();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Convert(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+
+            string xml = File.ReadAllText(Path.Combine(Folder, "J8_Front_1.xml"));
+            Assert.Contains("ZoneSettingsX=\"0.000 20.000 50.000 100.000\"", xml);
+            Assert.Contains("sRGB=\"0 0.6 0.86\"", xml);
         }
 
         [Fact]
