@@ -52,7 +52,7 @@ namespace SelvaTro.Tests
             return new JObject { ["_id"] = id, ["app"] = "ValneRio", ["job_name"] = job, ["prepress"] = prepress };
         }
 
-        // The 40x100 image sits bottom-centre on the 745x605 plate, 5 pixels up: image (5, 50) is plate (357, 550).
+        // The 40x98 image (100 mm at the job's 25 dpi) sits bottom-centre on the 745x605 plate, 5 pixels up: image (5, 48) is plate (357, 550).
         static void AssertColour(JToken rgb, MagickImage image, int x)
         {
             var pixel = image.GetPixels().GetPixel(352 + x, 550).ToColor();
