@@ -100,9 +100,9 @@ namespace SelvaTro.Classes
                 previewURL = ViewString,
                 name = JobConverted?._id
             };
-            // A name with exactly one underscore picks the composite preview; separation images
-            // have at least three parts and are drawn with their colour.
-            ImageMagick.MagickImage image = ListImages.Find(im => im.Name.Split('_').Length == 2)?.Image;
+            // The composite preview is named <job>_front or <job>_back (the job name may hold
+            // underscores too); separation images add their code after the side.
+            ImageMagick.MagickImage image = ListImages.Find(im => Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_FRONT") || Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_BACK"))?.Image;
             if (image != null)
             {
                 // A width of 0 keeps the aspect ratio while scaling to a 65-pixel-high thumbnail;
@@ -869,9 +869,9 @@ namespace SelvaTro.Classes
             string jobid = JobConverted._id;
             bool isFront = true;
             string images_file_name = "", resolution_str = "", size_str = "", color = "", keyWidth_str="";
-            // The composite preview is the image whose name has exactly one underscore; a null
+            // The composite preview is the image named <job>_front or <job>_back; a null
             // here throws when it is written.
-            MagickImage jobImage= ListImages.Find(im => im.Name.Split('_').Length == 2)?.Image;
+            MagickImage jobImage= ListImages.Find(im => Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_FRONT") || Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_BACK"))?.Image;
             // Front takes priority: with both sides present only the front image is written and
             // named in the preview section.
             if (JobConverted.front.Count > 0)

@@ -104,6 +104,19 @@ namespace SelvaTro.Tests
         }
 
         [Fact]
+        public void XmlOutput_JobNameWithUnderscore_WritesItsPreview()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            new SlicedJob("Flyer_A4").AddSeparation("front", "Cyan", 10, 10, 10, 10).Put();
+
+            Convert();
+
+            Assert.True(File.Exists(Path.Combine(Folder, "Flyer_A4_front_1.png")));
+            Assert.Equal("EndClient", (string)Get(Sliced, "Log_Flyer_A4")["status"]);
+        }
+
+        [Fact]
         public void XmlOutput_OnAGermanSystem_WritesNumbersWithDecimalPoints()
         {
             ConfigFile.IsSaveXML = true;
