@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -99,9 +100,9 @@ namespace SelvaTro.Classes
                 previewURL = ViewString,
                 name = JobConverted?._id
             };
-            // A name with exactly one underscore picks the composite preview; separation images
-            // have at least three parts and are drawn with their colour.
-            ImageMagick.MagickImage image = ListImages.Find(im => im.Name.Split('_').Length == 2)?.Image;
+            // The composite preview is named <job>_front or <job>_back (the job name may hold
+            // underscores too); separation images add their code after the side.
+            ImageMagick.MagickImage image = ListImages.Find(im => Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_FRONT") || Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_BACK"))?.Image;
             if (image != null)
             {
                 // A width of 0 keeps the aspect ratio while scaling to a 65-pixel-high thumbnail;
@@ -140,16 +141,22 @@ namespace SelvaTro.Classes
                         im.Image.Density = new Density(myPPF.resolution[0]);
 
                     string tempFile = Path.GetTempFileName();
-                    im.Image.Write(tempFile, MagickFormat.Png);
-                    byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
-                    var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.finalJob, JobConverted._id, im.Name, defaultView_bytes);
-                    // The returned URL of the last image whose name ends in FRONT or BACK becomes
-                    // the preview link.
-                    if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") || 
-                        Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
-                    )
-                        JobPreviewURL = result;
-                    File.Delete(tempFile);
+                    try
+                    {
+                        im.Image.Write(tempFile, MagickFormat.Png);
+                        byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
+                        var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.finalJob, JobConverted._id, im.Name, defaultView_bytes);
+                        // The returned URL of the last image whose name ends in FRONT or BACK becomes
+                        // the preview link.
+                        if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") || 
+                            Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
+                        )
+                            JobPreviewURL = result;
+                    }
+                    finally
+                    {
+                        File.Delete(tempFile);
+                    }
                 }
             }
             return JobPreviewURL;
@@ -201,15 +208,21 @@ namespace SelvaTro.Classes
                     foreach (var im in ListImages)
                     {
                         string tempFile = Path.GetTempFileName();
-                        im.Image.Write(tempFile, MagickFormat.Png);
-                        byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
-                        string imagename = im.Name;
-                        var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, imagename, defaultView_bytes);
-                        if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") ||
-                            Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
-                        )
-                            JobPreviewURL = result;
-                        File.Delete(tempFile);
+                        try
+                        {
+                            im.Image.Write(tempFile, MagickFormat.Png);
+                            byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
+                            string imagename = im.Name;
+                            var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, imagename, defaultView_bytes);
+                            if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") ||
+                                Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
+                            )
+                                JobPreviewURL = result;
+                        }
+                        finally
+                        {
+                            File.Delete(tempFile);
+                        }
                     }
                 });
             }
@@ -568,8 +581,8 @@ namespace SelvaTro.Classes
         /// <param name="diecutting">List<stDiecuttingColor></param>
         private void GetViewColors(string json, ref List<stTransparentColor> transparent, ref List<stDiecuttingColor> diecutting)
         {
-            // Any failure in parsing is swallowed, leaving the lists with whatever was added
-            // before the error.
+            // A failure in parsing goes to the caller, which logs it; the lists keep whatever was
+            // added before the error.
             try
             {
                 dynamic obj = JsonConvert.DeserializeObject(json, Tools.jsonSettings);
@@ -603,7 +616,10 @@ namespace SelvaTro.Classes
                     }
                 }
             }
-            catch { }
+            catch (Exception)
+            {
+                throw;
+            }
         }
 
         /// <summary>
@@ -646,7 +662,8 @@ namespace SelvaTro.Classes
                     {
                         var xx = CouchDB.Get_Couch_Image(CouchDB.enumTypeConnection.Server, CouchDB.enumTypeDB.SlicedJobs, JobName, item.Name);
                         Bitmap myImage = (Bitmap)xx;
-                        var converted = new MagickImage(new MagickFactory().Image.Create(myImage));
+                        var converted = (MagickImage)new MagickFactory().Image.Create(myImage);
+                        myImage.Dispose();
                         // This reads ConfigFile.PrepressLayout, not the lower-cased PrepressLayout
                         // property, so the two can disagree in case or value.
                         if (ConfigFile.PrepressLayout != "sheet")
@@ -654,13 +671,14 @@ namespace SelvaTro.Classes
                             // Non-sheet previews are scaled to the total key width in pixels, with
                             // height kept in proportion, and that size is kept as the plate image
                             // size.
-                            converted.Scale((uint)(KeyWidth * Keys), 0);
+                            converted.Scale((uint)(key_width * Keys), 0);
                             myPPF.OriginalImageWidth4Plate = converted.Width;
                             myPPF.OriginalImageHeight4Plate = converted.Height;
                             myPPF.OriginalImageKeyWidth = key_width;
                         }
                         converted = ResizeImage(converted);
                         myImage = converted.ToBitmap();
+                        converted.Dispose();
                         // Names with more than two underscore parts are split as job_side_code,
                         // with the side and code picking the separation colour for the zone lines.
                         string[] Conversions = ((string)item.Name).Split('_');
@@ -737,6 +755,8 @@ namespace SelvaTro.Classes
                 MagickImage convertedPlate = new MagickImage(MagickColors.LightGray, (uint)Width, (uint)Height);
                 // The image sits 5 pixels above the plate's bottom edge, centred horizontally.
                 convertedPlate.Composite(image, Gravity.South, 0, 5);
+                // The plate replaces the image, which is freed.
+                image.Dispose();
                 return convertedPlate;
             }
             catch { }
@@ -789,17 +809,17 @@ namespace SelvaTro.Classes
         {
             var PrintStart = PrepressLayout == "sheet" ? CutOffBottom : this.PrintStart;
             PrintStart = ExtendedMethods.MmToPixel(PrintStart, myPPF.FirstDPI);
-            // The tail length uses the print start even for sheet layouts and subtracts millimetre
-            // values from the height in pixels before converting.
-            var EndPrintLenght = ExtendedMethods.MmToPixel(_im.Height - PrintHeight - this.PrintStart, myPPF.FirstDPI);
+            // The tail is what lies above the print height and the print start (the cut-off bottom
+            // for sheet layouts, as in the coverage), all in pixels.
+            var EndPrintLenght = _im.Height - ExtendedMethods.MmToPixel(PrintHeight, myPPF.FirstDPI) - PrintStart;
             // A negative tail is clamped to 0 so nothing is cropped from the top.
             if (EndPrintLenght < 0) EndPrintLenght = 0;
             if (PrintStart > 0 && _im.Height > PrintStart)
             {
                 // The bottom region up to the print start is painted white, blanking it without
                 // changing the image size.
-                MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart));
-                _im.Composite(white, Gravity.South);
+                using (MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart)))
+                    _im.Composite(white, Gravity.South);
             }
             if (EndPrintLenght > 0 && _im.Height > EndPrintLenght)
             {
@@ -821,6 +841,7 @@ namespace SelvaTro.Classes
             {
                 MagickImage bground = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(CalculatedWidth), im.Height);
                 bground.Composite(im, Gravity.Center);
+                im.Dispose();
                 im = bground;
             }
         }
@@ -834,6 +855,7 @@ namespace SelvaTro.Classes
             {
                 MagickImage bground = new MagickImage(MagickColors.White, im.Width, (uint)PrintHeight.ToInt());
                 bground.Composite(im, Gravity.South);
+                im.Dispose();
                 im = bground;
             }
         }
@@ -847,9 +869,9 @@ namespace SelvaTro.Classes
             string jobid = JobConverted._id;
             bool isFront = true;
             string images_file_name = "", resolution_str = "", size_str = "", color = "", keyWidth_str="";
-            // The composite preview is the image whose name has exactly one underscore; a null
+            // The composite preview is the image named <job>_front or <job>_back; a null
             // here throws when it is written.
-            MagickImage jobImage= ListImages.Find(im => im.Name.Split('_').Length == 2)?.Image;
+            MagickImage jobImage= ListImages.Find(im => Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_FRONT") || Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("_BACK"))?.Image;
             // Front takes priority: with both sides present only the front image is written and
             // named in the preview section.
             if (JobConverted.front.Count > 0)
@@ -864,10 +886,10 @@ namespace SelvaTro.Classes
                 jobImage.Write(Path.Combine(_folderPath, images_file_name));
             }
 
-            // Join on a null resolution list gives an empty string, so ?? is never reached.
-            resolution_str = string.Join(" ", JobConverted.resolution) ?? "";
+            // A job without a resolution list gets an empty resolution.
+            resolution_str = string.Join(" ", JobConverted.resolution ?? new List<int>());
             size_str = string.Format("{0} {1}", jobImage.Width, jobImage.Height);
-            keyWidth_str = _keyWidth.ToString();
+            keyWidth_str = _keyWidth.ToString(CultureInfo.InvariantCulture);
 
             XmlDocument xmlDoc = new XmlDocument();
             XmlNode inkzoneprofileNode = xmlDoc.CreateElement("InkZoneProfile");
@@ -898,16 +920,16 @@ namespace SelvaTro.Classes
                 separation.Attributes.Append(separationName);
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
                 typex = "";
-                // Each zone value gets three decimals separated by spaces, using the current
-                // culture's decimal mark.
+                // Each zone value gets three decimals separated by spaces, with a decimal point
+                // whatever the current culture.
                 for (int ii = 0; ii < JobConverted.front[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format("{0:F3}", (double)JobConverted.front[x].zonesettingsx_org[ii]));
+                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.front[x].zonesettingsx_org[ii]));
                 separationValue.Value = typex;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileFrontNode.AppendChild(separation);
                 // sRGB parts are scaled from 0–255 to 0–1 with two decimals; for example 128
                 // becomes 0.5.
-                color += "<Color Name=\"" + JobConverted.front[x].name + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.front[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.front[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.front[x].rgb.Select(c => Math.Round(c / 255, 2).ToString(CultureInfo.InvariantCulture)).ToArray()) + "\"/>\n";
             }
             for (int x = 0; x < JobConverted.back.Count; x++)
             {
@@ -920,11 +942,11 @@ namespace SelvaTro.Classes
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
                 typex = "";
                 for (int ii = 0; ii < JobConverted.back[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format("{0:F3}", (double)JobConverted.back[x].zonesettingsx_org[ii]));
+                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.back[x].zonesettingsx_org[ii]));
                 separationValue.Value = typex;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileBackNode.AppendChild(separation);
-                color += "<Color Name=\"" + JobConverted.back[x].name + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2)).ToArray()) + "\"/>\n";
+                color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.back[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2).ToString(CultureInfo.InvariantCulture)).ToArray()) + "\"/>\n";
             }
 
             var sxml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<JMF SenderID=\"InkZone-Plot\" Version=\"1.2\" xmlns=\"http://www.CIP4.org/JDFSchema_1_1\">\n\t<Command ID=\"cmd.00039\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"InkZoneProfile\" JobID=\"#JobID#\">\n\t\t\t<InkZoneProfile ID=\"r0013\" Class=\"Parameter\" Locked=\"false\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side Separation\" DescriptiveName=\"#DescriptiveName#\" ZoneWidth=\"#ZoneWidth#\">\n\t\t\t\t<InkZoneProfile SignatureName=\"SIG1\">\n\t\t\t\t\t#InkZoneProfile#\n\t\t\t\t\t</InkZoneProfile>\n\t\t\t</InkZoneProfile>\n\t\t\t<ColorPool Class=\"Parameter\" ID=\"ColorPool\" DescriptiveName=\"Colors for the job\" Status=\"Available\">\n\t\t\t\t#ColorPool#\n\t\t\t</ColorPool>\n\t\t</ResourceCmdParams>\n\t</Command>\n\t<Command ID=\"cmd.00040\" Type=\"Resource\">\n\t\t<ResourceCmdParams ResourceName=\"Preview\" JobID=\"#JobID#\">\n\t\t\t<Preview ID=\"r0012.2\" Class=\"Parameter\" Status=\"Available\" PartIDKeys=\"SignatureName SheetName Side\" PreviewFileType=\"PNG\" DescriptiveName=\"png-Files for preview\" PreviewUsage=\"Viewable\">\n\t\t\t\t<Preview SignatureName=\"SIG1\">\n\t\t\t\t\t<Preview SheetName=\"S1\">\n\t\t\t\t\t\t<Preview Side=\"#SIDE#\" URL=\"http://www.cip4.org/#IMAGENAME#\"/>\n\t\t\t\t\t\t<Preview Resolution=\"#Resolution#\"/>\n\t\t\t\t\t\t<Preview Size=\"#SIZE#\"/>\n\t\t\t\t\t</Preview>\n\t\t\t\t</Preview>\n\t\t\t</Preview>\n\t\t</ResourceCmdParams>\n\t</Command>\n</JMF>\n";

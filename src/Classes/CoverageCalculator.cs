@@ -41,7 +41,7 @@ namespace SelvaTro.Classes
                 imageHeight = (imageHeight * keyW) / imageWidth;
             }
 
-            this.offsetTop = ExtendedMethods.MmToPixel(imageHeight - _printHeight - _printStart, _dpi) / sliceDivision;
+            this.offsetTop = (imageHeight - ExtendedMethods.MmToPixel(_printHeight, _dpi) - ExtendedMethods.MmToPixel(_printStart, _dpi)) / sliceDivision;
             this.offsetBottom = ExtendedMethods.MmToPixel(_printStart, _dpi) / sliceDivision;
             this.expectedHeight = _printHeight;
 
@@ -67,9 +67,10 @@ namespace SelvaTro.Classes
                 //Calculating the keys values.
                 CalculateCoverageForKeys();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
+                // The caller ends the job with this error instead of storing incomplete key values.
+                throw;
             }
         }
         private void CropImageByHeight(double expectedHeight, double _dpi)
@@ -188,7 +189,8 @@ namespace SelvaTro.Classes
             {
                 startkey = key * keyWidth;
                 endkey = (key + 1) * keyWidth;
-                List<Slice> sList = SliceList.FindAll(el => (el.startPoint > startkey && el.startPoint < endkey) || (el.endPoint > startkey && el.endPoint < endkey));
+                // Every slice that overlaps the key, also one that aligns with it or spans it.
+                List<Slice> sList = SliceList.FindAll(el => el.startPoint < endkey && el.endPoint > startkey);
                 double sum = sList.Sum(s => s.coverage == null || s.coverage.Count == 0 ? 0 : s.coverage.Average());
                 int SliceMax = sList.Max(el => el.coverage == null ? 0 : el.coverage.Count);
                 this.KeyValues.Add(sum / sList.Count);

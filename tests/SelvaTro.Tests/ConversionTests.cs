@@ -1,5 +1,8 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using ImageMagick;
 using Newtonsoft.Json.Linq;
 using SelvaTro.Classes;
 using SelvaTro.DataBase;
@@ -84,6 +87,79 @@ namespace SelvaTro.Tests
             Assert.Single(Directory.GetFiles(Folder, "*_J3_1.xml"));
             Assert.Equal("EndClient", (string)Get(Sliced, "Log_J3")["status"]);
             Assert.Contains("not_found", Request("GET", "/" + Sliced + "/J3"));
+        }
+
+        [Fact]
+        public void XmlOutput_JobWithoutResolution_WritesAnEmptyResolution()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            SlicedJob job = new SlicedJob("J4").AddSeparation("front", "Cyan", 10, 10, 10, 10);
+            job.Document.Remove("resolution");
+            job.Put();
+
+            Convert();
+
+            Assert.Contains("<Preview Resolution=\"\"/>", File.ReadAllText(Path.Combine(Folder, "J4_Front_1.xml")));
+        }
+
+        [Fact]
+        public void XmlOutput_JobNameWithUnderscore_WritesItsPreview()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            new SlicedJob("Flyer_A4").AddSeparation("front", "Cyan", 10, 10, 10, 10).Put();
+
+            Convert();
+
+            Assert.True(File.Exists(Path.Combine(Folder, "Flyer_A4_front_1.png")));
+            Assert.Equal("EndClient", (string)Get(Sliced, "Log_Flyer_A4")["status"]);
+        }
+
+        [Fact]
+        public void XmlOutput_OnAGermanSystem_WritesNumbersWithDecimalPoints()
+        {
+            ConfigFile.IsSaveXML = true;
+            ConfigFile.SaveXMLPath = Folder;
+            new SlicedJob("J8").AddSeparation("front", "Cyan", 0, 20, 50, 100).Put();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Convert(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+
+            string xml = File.ReadAllText(Path.Combine(Folder, "J8_Front_1.xml"));
+            Assert.Contains("ZoneSettingsX=\"0.000 20.000 50.000 100.000\"", xml);
+            Assert.Contains("sRGB=\"0 0.6 0.86\"", xml);
+        }
+
+        [Fact]
+        public void PlateLayout_ImageScaledToTheKeysInPixels_InkStaysInItsZone()
+        {
+            new SlicedJob("J6", "PPF", 5).AddSeparation("front", "Cyan", 100, 0, 0, 0).Put();
+
+            Convert();
+
+            // 127 dpi: a key is 50 pixels; the 200x500 image sits bottom-centre on the 745x605 plate, 5 pixels up.
+            using (MagickImage image = new MagickImage(GetAttachment("inkzone-prepress-2", "J6✔️s:F✔️n:1", "j6_front_cyan.png")))
+            {
+                Assert.Equal(0, image.GetPixels().GetPixel(272 + 25, 550).ToColor().R);
+                Assert.Equal(255, image.GetPixels().GetPixel(272 + 75, 550).ToColor().R);
+            }
+        }
+
+        [Fact]
+        public void SheetTallerThanThePrintHeight_ImageAndCoverageCutToIt()
+        {
+            ConfigFile.PrepressLayout = "sheet";
+            ConfigFile.PrintHeight = 60;
+            new SlicedJob("J7", "PPF", 5).AddSeparation("front", "Cyan", 100, 0, 0, 0).Put();
+
+            Convert();
+
+            // 60 of the 100 mm (300 of 500 rows at 127 dpi) are printed.
+            Assert.Equal("60.000,0.000,0.000,0.000", Zones(Get("inkzone-prepress-2", "J7✔️s:F✔️n:1")["units"][0]));
+            using (MagickImage image = new MagickImage(GetAttachment("inkzone-prepress-2", "J7✔️s:F✔️n:1", "j7_front_cyan.png")))
+                Assert.Equal(300u, image.Height);
         }
 
         [Fact]
