@@ -92,7 +92,9 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
@@ -140,7 +142,9 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
@@ -185,7 +189,9 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postlimDB " + postreqreaderDB, 2);
@@ -223,7 +229,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("post setLinitDB: " + postreqreaderDB, 2);
@@ -253,7 +261,9 @@ namespace SelvaTro.DataBase
                 auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                 auth = "Basic " + auth;
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                dynamic dynResultDB = JsonConvert.DeserializeObject(new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                dynamic dynResultDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    dynResultDB = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
                 foreach (string _doc in dynResultDB)
                 {
                     string sDB = _doc;
@@ -296,7 +306,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                 }
                 catch (Exception ex)
@@ -341,7 +353,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("postDB " + postreqreaderDB, 2);
@@ -393,7 +407,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("putDB " + postreqreaderDB, 2);
@@ -433,7 +449,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("postupDB " + postreqreaderDB, 2);
@@ -603,7 +621,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                     int splitCount = postreqreaderDB.IndexOf("_rev");
                     if (splitCount > 0)
@@ -843,7 +863,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    sReturned = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sReturned = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -878,7 +899,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    sReturned = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sReturned = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -986,7 +1008,9 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    dynamic dynResultDB = JsonConvert.DeserializeObject(new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                    dynamic dynResultDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        dynResultDB = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
 
                     dynamic dyn = dynResultDB.rows[0].doc;
                     dyn = dyn.rgb;
@@ -1028,7 +1052,8 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    sResult = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1062,7 +1087,8 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    sResult = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1091,7 +1117,9 @@ namespace SelvaTro.DataBase
                 auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                 auth = "Basic " + auth;
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postexDB " + postreqreaderDB, 2);
@@ -1130,7 +1158,9 @@ namespace SelvaTro.DataBase
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postcrDB " + postreqreaderDB, 2);
@@ -1177,7 +1207,9 @@ namespace SelvaTro.DataBase
                     stream.Write(req_data, 0, req_data.Length);
                 }
 
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     result = false;
@@ -1237,7 +1269,9 @@ namespace SelvaTro.DataBase
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     int iError = postreqreaderDB.IndexOf("error");
                     int iNotFound = postreqreaderDB.IndexOf("found");
                     if (iError > 0 || iNotFound > 0)
@@ -1275,7 +1309,9 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req.Headers.Add("AUTHORIZATION", auth);
-                    dynamic _result = JsonConvert.DeserializeObject(new StreamReader(req.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                    dynamic _result;
+                    using (WebResponse response = req.GetResponse())
+                        _result = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
                     var b = _result == null ? null : _result;
                     if (b == null) return string.Empty;
                     dynamic _rows = b.last_seq;
@@ -1318,7 +1354,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    jsonDoc = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        jsonDoc = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1368,7 +1405,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("putDB " + postreqreaderDB, 2);
