@@ -436,7 +436,7 @@ namespace SelvaTro.DataBase
                 try
                 {
                     //create web request
-                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/_design/config/_update/{1}/{2}{3}", DBAddress(_conn), _updateName, _docName, (_KeyName == "" ? "" : "?" + _KeyName + "=" + _value)));
+                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/_design/config/_update/{2}/{3}{4}", DBAddress(_conn), SlicedJobsName, _updateName, _docName, (_KeyName == "" ? "" : "?" + _KeyName + "=" + _value)));
                     req_responseDB.Timeout = requestTimeout;
                     req_responseDB.Method = "POST";
                     req_responseDB.ContentType = "application/json";
