@@ -426,7 +426,7 @@ namespace SelvaTro.DataBase
             return sRevision;
         }
 
-        static public string POST_Couch_UpdatesDoc(enumTypeConnection _conn, string _docName, string _updateName, string _KeyName = "", string _value = "")
+        static public string POST_Couch_UpdatesDoc(enumTypeConnection _conn, string _docName, string _updateName, string _KeyName = "", string _value = "", bool _retry = true)
         // _KeyName="" , informaţiile sunt preluate dintr-un document JSON, ex {"printed":false}
         // _KeyName="dp147", informaţiile sunt preluate dîn valoarea transmisă, la fel pentru _Value
         {
@@ -455,7 +455,7 @@ namespace SelvaTro.DataBase
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("postupDB " + postreqreaderDB, 2);
-                        POST_Couch_UpdatesDoc(_conn, _docName, _updateName, _KeyName, _value);
+                        if (_retry) POST_Couch_UpdatesDoc(_conn, _docName, _updateName, _KeyName, _value, false);
                     }
                     if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
                 }
