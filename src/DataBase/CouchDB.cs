@@ -719,7 +719,7 @@ namespace SelvaTro.DataBase
                     {
                         string sRev = _revision;
                         if(sRev=="")sRev=CouchDB.Get_Couch_rev(_conn, _DBType, _jobName);
-                        if (sRev.Length < 1) retCode = -2;
+                        if (sRev.Length < 1) return -2;
                         else
                         {
                             WebClient client = new WebClient();
