@@ -1104,8 +1104,8 @@ namespace SelvaTro.DataBase
         static public int ExistsDB(string _webRequest)
         {
             int result = 1;
-            /* If doesn't exist database return code 1 otherwise return code 0*/
-            /*error codes 1 = not exist database ; -1 = other error */
+            /* If doesn't exist database (404) return code -1 otherwise return code 0*/
+            /*error codes -1 = not exist database or other error ; 1 = error in the answer */
             try
             {
                 HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(_webRequest);
