@@ -588,10 +588,9 @@ namespace SelvaTro.DataBase
                 string sJobContent = Get_Couch_content(_conn, _DBType, _jobName);
                 if (sJobContent == "") return retCode;
                 dynamic docJob = JsonConvert.DeserializeObject(sJobContent, Tools.jsonSettings);
-                docJob.active_logs = (_value.ToUpper() == "TRUE");
+                docJob[_param] = (_value.ToUpper() == "TRUE");
                 sJobContent = JsonConvert.SerializeObject(docJob, Tools.jsonSettings);
-                UPDATE_Couch(sJobContent, _conn, _DBType, _jobName);
-                retCode = 0;
+                retCode = UPDATE_Couch(sJobContent, _conn, _DBType, _jobName);
             }
             return retCode;
         }
