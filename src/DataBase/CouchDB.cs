@@ -744,8 +744,9 @@ namespace SelvaTro.DataBase
                     }
                     retCode = 0;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogFiles.SaveLogFile(ex.ToString(), 1);
                     retCode = -1;
                 }
             }
@@ -791,8 +792,9 @@ namespace SelvaTro.DataBase
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogFiles.SaveLogFile(ex.ToString(), 1);
                     sResult = "";
                 }
             }
