@@ -937,8 +937,10 @@ namespace SelvaTro.DataBase
 
                     //get db response
                     var response = (HttpWebResponse)req_responseDB.GetResponse();
-                    bitmap = new Bitmap(response.GetResponseStream());
+                    MemoryStream image = new MemoryStream();
+                    response.GetResponseStream().CopyTo(image);
                     response.Close();
+                    bitmap = new Bitmap(image);
                 }
                 catch (Exception ex)
                 {
