@@ -1260,7 +1260,7 @@ namespace SelvaTro.DataBase
                 {
                     sDBName = sDBName + "/_design/jobs/_update/update_pdf4preview";
                     //create web request
-                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}?preview_name={3}&preview_path={4}", DBAddress(_conn), sDBName, _jobName, preview_name, preview_path));
+                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}?preview_name={3}&preview_path={4}", DBAddress(_conn), sDBName, _jobName, HttpUtility.UrlEncode(preview_name), HttpUtility.UrlEncode(preview_path)));
                     req_responseDB.Timeout = requestTimeout;
                     req_responseDB.Method = "POST";
                     req_responseDB.ContentType = "application/json";
