@@ -197,7 +197,7 @@ namespace SelvaTro.DataBase
                     LogFiles.SaveLogFile("postlimDB " + postreqreaderDB, 2);
                 }
 
-                if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
+                if (postreqreaderDB.IndexOf("\"ok\"") > 0) sRevision = "rev";
             }
             catch (Exception ex)
             {
@@ -237,7 +237,7 @@ namespace SelvaTro.DataBase
                         LogFiles.SaveLogFile("post setLinitDB: " + postreqreaderDB, 2);
                     }
 
-                    if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
+                    if (postreqreaderDB.IndexOf("\"ok\"") > 0) sRevision = "rev";
                 }
                 catch (Exception ex)
                 {
