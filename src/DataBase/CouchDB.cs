@@ -92,7 +92,9 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
@@ -140,7 +142,9 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
@@ -185,13 +189,15 @@ namespace SelvaTro.DataBase
                 }
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postlimDB " + postreqreaderDB, 2);
                 }
 
-                if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
+                if (postreqreaderDB.IndexOf("\"ok\"") > 0) sRevision = "rev";
             }
             catch (Exception ex)
             {
@@ -223,13 +229,15 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("post setLinitDB: " + postreqreaderDB, 2);
                     }
 
-                    if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
+                    if (postreqreaderDB.IndexOf("\"ok\"") > 0) sRevision = "rev";
                 }
                 catch (Exception ex)
                 {
@@ -253,7 +261,9 @@ namespace SelvaTro.DataBase
                 auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                 auth = "Basic " + auth;
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                dynamic dynResultDB = JsonConvert.DeserializeObject(new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                dynamic dynResultDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    dynResultDB = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
                 foreach (string _doc in dynResultDB)
                 {
                     string sDB = _doc;
@@ -296,7 +306,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                 }
                 catch (Exception ex)
@@ -341,7 +353,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("postDB " + postreqreaderDB, 2);
@@ -393,7 +407,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("putDB " + postreqreaderDB, 2);
@@ -410,7 +426,7 @@ namespace SelvaTro.DataBase
             return sRevision;
         }
 
-        static public string POST_Couch_UpdatesDoc(enumTypeConnection _conn, string _docName, string _updateName, string _KeyName = "", string _value = "")
+        static public string POST_Couch_UpdatesDoc(enumTypeConnection _conn, string _docName, string _updateName, string _KeyName = "", string _value = "", bool _retry = true)
         // _KeyName="" , informaţiile sunt preluate dintr-un document JSON, ex {"printed":false}
         // _KeyName="dp147", informaţiile sunt preluate dîn valoarea transmisă, la fel pentru _Value
         {
@@ -420,7 +436,7 @@ namespace SelvaTro.DataBase
                 try
                 {
                     //create web request
-                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/_design/config/_update/{1}/{2}{3}", DBAddress(_conn), _updateName, _docName, (_KeyName == "" ? "" : "?" + _KeyName + "=" + _value)));
+                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/_design/config/_update/{2}/{3}{4}", DBAddress(_conn), SlicedJobsName, _updateName, _docName, (_KeyName == "" ? "" : "?" + _KeyName + "=" + _value)));
                     req_responseDB.Timeout = requestTimeout;
                     req_responseDB.Method = "POST";
                     req_responseDB.ContentType = "application/json";
@@ -433,11 +449,13 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("postupDB " + postreqreaderDB, 2);
-                        POST_Couch_UpdatesDoc(_conn, _docName, _updateName, _KeyName, _value);
+                        if (_retry) POST_Couch_UpdatesDoc(_conn, _docName, _updateName, _KeyName, _value, false);
                     }
                     if (postreqreaderDB.IndexOf("rev") > 0) sRevision = "rev";
                 }
@@ -570,10 +588,9 @@ namespace SelvaTro.DataBase
                 string sJobContent = Get_Couch_content(_conn, _DBType, _jobName);
                 if (sJobContent == "") return retCode;
                 dynamic docJob = JsonConvert.DeserializeObject(sJobContent, Tools.jsonSettings);
-                docJob.active_logs = (_value.ToUpper() == "TRUE");
+                docJob[_param] = (_value.ToUpper() == "TRUE");
                 sJobContent = JsonConvert.SerializeObject(docJob, Tools.jsonSettings);
-                UPDATE_Couch(sJobContent, _conn, _DBType, _jobName);
-                retCode = 0;
+                retCode = UPDATE_Couch(sJobContent, _conn, _DBType, _jobName);
             }
             return retCode;
         }
@@ -603,7 +620,9 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                     int splitCount = postreqreaderDB.IndexOf("_rev");
                     if (splitCount > 0)
@@ -699,7 +718,7 @@ namespace SelvaTro.DataBase
                     {
                         string sRev = _revision;
                         if(sRev=="")sRev=CouchDB.Get_Couch_rev(_conn, _DBType, _jobName);
-                        if (sRev.Length < 1) retCode = -2;
+                        if (sRev.Length < 1) return -2;
                         else
                         {
                             WebClient client = new WebClient();
@@ -725,8 +744,9 @@ namespace SelvaTro.DataBase
                     }
                     retCode = 0;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogFiles.SaveLogFile(ex.ToString(), 1);
                     retCode = -1;
                 }
             }
@@ -772,8 +792,9 @@ namespace SelvaTro.DataBase
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogFiles.SaveLogFile(ex.ToString(), 1);
                     sResult = "";
                 }
             }
@@ -843,7 +864,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    sReturned = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sReturned = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -878,7 +900,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    sReturned = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sReturned = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -914,8 +937,10 @@ namespace SelvaTro.DataBase
 
                     //get db response
                     var response = (HttpWebResponse)req_responseDB.GetResponse();
-                    bitmap = new Bitmap(response.GetResponseStream());
+                    MemoryStream image = new MemoryStream();
+                    response.GetResponseStream().CopyTo(image);
                     response.Close();
+                    bitmap = new Bitmap(image);
                 }
                 catch (Exception ex)
                 {
@@ -986,7 +1011,9 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    dynamic dynResultDB = JsonConvert.DeserializeObject(new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                    dynamic dynResultDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        dynResultDB = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
 
                     dynamic dyn = dynResultDB.rows[0].doc;
                     dyn = dyn.rgb;
@@ -1028,7 +1055,8 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    sResult = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1062,7 +1090,8 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                    sResult = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        sResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1078,8 +1107,8 @@ namespace SelvaTro.DataBase
         static public int ExistsDB(string _webRequest)
         {
             int result = 1;
-            /* If doesn't exist database return code 1 otherwise return code 0*/
-            /*error codes 1 = not exist database ; -1 = other error */
+            /* If doesn't exist database (404) return code -1 otherwise return code 0*/
+            /*error codes -1 = not exist database or other error ; 1 = error in the answer */
             try
             {
                 HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(_webRequest);
@@ -1091,7 +1120,9 @@ namespace SelvaTro.DataBase
                 auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                 auth = "Basic " + auth;
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postexDB " + postreqreaderDB, 2);
@@ -1130,7 +1161,9 @@ namespace SelvaTro.DataBase
                 req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                 //get db response
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     LogFiles.SaveLogFile("postcrDB " + postreqreaderDB, 2);
@@ -1177,7 +1210,9 @@ namespace SelvaTro.DataBase
                     stream.Write(req_data, 0, req_data.Length);
                 }
 
-                string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                string postreqreaderDB;
+                using (WebResponse response = req_responseDB.GetResponse())
+                    postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 if (postreqreaderDB.IndexOf("error") > 0)
                 {
                     result = false;
@@ -1225,7 +1260,7 @@ namespace SelvaTro.DataBase
                 {
                     sDBName = sDBName + "/_design/jobs/_update/update_pdf4preview";
                     //create web request
-                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}?preview_name={3}&preview_path={4}", DBAddress(_conn), sDBName, _jobName, preview_name, preview_path));
+                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}?preview_name={3}&preview_path={4}", DBAddress(_conn), sDBName, _jobName, HttpUtility.UrlEncode(preview_name), HttpUtility.UrlEncode(preview_path)));
                     req_responseDB.Timeout = requestTimeout;
                     req_responseDB.Method = "POST";
                     req_responseDB.ContentType = "application/json";
@@ -1237,7 +1272,9 @@ namespace SelvaTro.DataBase
                     auth = "Basic " + auth;
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     int iError = postreqreaderDB.IndexOf("error");
                     int iNotFound = postreqreaderDB.IndexOf("found");
                     if (iError > 0 || iNotFound > 0)
@@ -1275,7 +1312,9 @@ namespace SelvaTro.DataBase
                     auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth));
                     auth = "Basic " + auth;
                     req.Headers.Add("AUTHORIZATION", auth);
-                    dynamic _result = JsonConvert.DeserializeObject(new StreamReader(req.GetResponse().GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
+                    dynamic _result;
+                    using (WebResponse response = req.GetResponse())
+                        _result = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
                     var b = _result == null ? null : _result;
                     if (b == null) return string.Empty;
                     dynamic _rows = b.last_seq;
@@ -1318,7 +1357,8 @@ namespace SelvaTro.DataBase
                     req_responseDB.Headers.Add("AUTHORIZATION", auth);
 
                     //get db response
-                    jsonDoc = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        jsonDoc = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 }
                 catch (Exception ex)
                 {
@@ -1368,7 +1408,9 @@ namespace SelvaTro.DataBase
 
 
                     //get db response
-                    string postreqreaderDB = new StreamReader(req_responseDB.GetResponse().GetResponseStream()).ReadToEnd();
+                    string postreqreaderDB;
+                    using (WebResponse response = req_responseDB.GetResponse())
+                        postreqreaderDB = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (postreqreaderDB.IndexOf("error") > 0)
                     {
                         LogFiles.SaveLogFile("putDB " + postreqreaderDB, 2);
