@@ -13,13 +13,10 @@ namespace SelvaTro
 
         /// <summary>
         /// Under Mono, libgdiplus must load before Magick.Native, and Magick.Native must bind its own
-        /// glib/fontconfig (RTLD_NOW | RTLD_DEEPBIND), or the two clash in one process. Mono also keeps
-        /// a connection busy until its response is closed, which the database calls leave to the
-        /// collector, so the default two connections per server would soon be used up.
+        /// glib/fontconfig (RTLD_NOW | RTLD_DEEPBIND), or the two clash in one process.
         /// </summary>
         public static void PrepareMono()
         {
-            System.Net.ServicePointManager.DefaultConnectionLimit = int.MaxValue;
             new System.Drawing.Bitmap(1, 1).Dispose();
             if (Environment.OSVersion.Platform != PlatformID.Unix) return;
             string arch = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "arm64" : "x64";

@@ -1,8 +1,6 @@
-using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Threading;
 using ImageMagick;
 using Newtonsoft.Json.Linq;
@@ -55,28 +53,6 @@ namespace SelvaTro.Tests
             Item4Display item = Items4Display.Items.Last();
             Assert.Equal("J2", item.name);
             Assert.Equal(65, item.image.Height);
-        }
-
-        /// <summary>
-        /// Each call gives its connection back: the conversion also completes with .NET's default
-        /// of two connections per server.
-        /// </summary>
-        [Fact]
-        public void Mode2_Converts_WithTwoConnectionsPerServer()
-        {
-            ServicePoint couch = ServicePointManager.FindServicePoint(new Uri("http://localhost:5984"));
-            int limit = couch.ConnectionLimit;
-            couch.ConnectionLimit = 2;
-            try
-            {
-                new SlicedJob("J4").AddSeparation("front", "Cyan", 10, 10, 10, 10).Put();
-                Convert();
-                Assert.Equal("EndClient", (string)Get(Sliced, "Log_J4")["status"]);
-            }
-            finally
-            {
-                couch.ConnectionLimit = limit;
-            }
         }
 
         [Fact]
