@@ -46,17 +46,6 @@ namespace SelvaTro.DataBase
                 return string.Format("http://{0}:{1}", ConfigFile.ClientIPAddress, ConfigFile.ClientPort);
             }
         }
-        private static string DBGetRev(enumTypeConnection _conn)
-        {
-            if (_conn == enumTypeConnection.Server)
-            {
-                return string.Format("http://{0}:{1}", ConfigFile.ServerIPAddress, ConfigFile.ServerPort);
-            }
-            else
-            {
-                return string.Format("http://{0}:{1}", ConfigFile.ClientIPAddress, ConfigFile.ClientPort);
-            }
-        }
 
         static public void CheckInsert_Design_slides()
         {
@@ -99,9 +88,6 @@ namespace SelvaTro.DataBase
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
                 }             
-
-                int splitCount = postreqreaderDB.IndexOf("rev");
-
             }
             catch (Exception ex)
             {
@@ -149,9 +135,6 @@ namespace SelvaTro.DataBase
                 {
                     LogFiles.SaveLogFile("postdesgDB " + postreqreaderDB, 2);
                 }
-
-                int splitCount = postreqreaderDB.IndexOf("rev");
-
             }
             catch (Exception ex)
             {
@@ -607,7 +590,7 @@ namespace SelvaTro.DataBase
                     if (_DBType == enumTypeDB.final2Job || _DBType == enumTypeDB.final2Sheet) sDBName = Final2JobsName;
 
                     //create web request
-                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}", DBGetRev(_conn), sDBName, (urlEncode? HttpUtility.UrlEncode(_jobName):_jobName) ));
+                    HttpWebRequest req_responseDB = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}/{2}", DBAddress(_conn), sDBName, (urlEncode? HttpUtility.UrlEncode(_jobName):_jobName) ));
                     req_responseDB.Timeout = requestTimeout;
                     req_responseDB.Method = "GET";
                     req_responseDB.ContentType = "application/json";
@@ -672,7 +655,7 @@ namespace SelvaTro.DataBase
                         string s = "front.png";
                         if (_sheetNumber >= 0) s = string.Format("{0}_front.png", _sheetNumber);
 
-                        string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBGetRev(_conn), sDBName, _jobName, s, sRev);
+                        string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBAddress(_conn), sDBName, _jobName, s, sRev);
                         byte[] imageAsByteArray = File.ReadAllBytes(_FPng);
                         client.UploadData(fqUrl, "PUT", imageAsByteArray);
                     }
@@ -687,7 +670,7 @@ namespace SelvaTro.DataBase
                         string s = "back.png";
                         if (_sheetNumber >= 0) s = string.Format("{0}_back.png", _sheetNumber);
 
-                        string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBGetRev(_conn), sDBName, _jobName, s, sRev);
+                        string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBAddress(_conn), sDBName, _jobName, s, sRev);
                         byte[] imageAsByteArray = File.ReadAllBytes(_BPng);
                         client.UploadData(fqUrl, "PUT", imageAsByteArray);
                     }
@@ -729,7 +712,7 @@ namespace SelvaTro.DataBase
                             if (_pngName.ToUpper() == "ALL.PNG") s = string.Format("{0}_{1}.png", _sheetNumber, _side);
                             else s = string.Format("{0}_{1}_{2}.png", _sheetNumber, _side, _pngName);
 
-                            string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBGetRev(_conn), sDBName, _jobName, s.ToLower(), sRev);
+                            string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBAddress(_conn), sDBName, _jobName, s.ToLower(), sRev);
 
                             if (_reverse)
                             {
@@ -778,8 +761,8 @@ namespace SelvaTro.DataBase
 
                             string s = _pngName;
 
-                            string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBGetRev(_conn), sDBName, _jobName, s.ToLower(), sRev);
-                            sResult = string.Format("{0}/{1}/{2}/{3}", DBGetRev(_conn), sDBName, _jobName, s.ToLower());
+                            string fqUrl = string.Format("{0}/{1}/{2}/{3}?rev={4}", DBAddress(_conn), sDBName, _jobName, s.ToLower(), sRev);
+                            sResult = string.Format("{0}/{1}/{2}/{3}", DBAddress(_conn), sDBName, _jobName, s.ToLower());
 
                             if (_reverse)
                             {
@@ -951,16 +934,16 @@ namespace SelvaTro.DataBase
             return bitmap;
         }
 
-        static public byte[] Get_Couch_Zip(enumTypeConnection _conn, enumTypeDB _DBType, string _jobName, string _pngName)
+        static public byte[] Get_Couch_Zip(enumTypeConnection _conn, enumTypeDB _DBType, string _jobName, string _zipName)
         {
-            byte[] bitmap = null;
+            byte[] zip = null;
             lock (oLockDB)
             {
                 string sDBName = SlicedJobsName;
                 if (_DBType == enumTypeDB.finalJob) sDBName = FinalJobsName;
                 try
                 {
-                    string fqUrl = string.Format("{0}/{1}/{2}/{3}", DBAddress(_conn), sDBName, _jobName, _pngName);
+                    string fqUrl = string.Format("{0}/{1}/{2}/{3}", DBAddress(_conn), sDBName, _jobName, _zipName);
                     WebClient client = new WebClient()
                     {
                         Credentials = new NetworkCredential("inkzone", "<password>"),
@@ -975,15 +958,15 @@ namespace SelvaTro.DataBase
                     auth = "Basic " + auth;
                     client.Headers.Add("Authorization", auth);
 
-                    bitmap = client.DownloadData(fqUrl);
+                    zip = client.DownloadData(fqUrl);
                 }
                 catch (Exception ex)
                 {
                     LogFiles.SaveLogFile(ex.ToString(), 1);
-                    bitmap = null;
+                    zip = null;
                 }
             }
-            return bitmap;
+            return zip;
         }
 
         static public string[] Get_CouchRGB(enumTypeConnection _conn, string _spot)
@@ -1315,11 +1298,10 @@ namespace SelvaTro.DataBase
                     dynamic _result;
                     using (WebResponse response = req.GetResponse())
                         _result = JsonConvert.DeserializeObject(new StreamReader(response.GetResponseStream()).ReadToEnd(), Tools.jsonSettings);
-                    var b = _result == null ? null : _result;
-                    if (b == null) return string.Empty;
-                    dynamic _rows = b.last_seq;
-                    if (_rows == null) return string.Empty;
-                    lastSeq = _rows.ToString();
+                    if (_result == null) return string.Empty;
+                    dynamic _lastSeq = _result.last_seq;
+                    if (_lastSeq == null) return string.Empty;
+                    lastSeq = _lastSeq.ToString();
                 }
                 catch (Exception ex)
                 {
