@@ -40,7 +40,7 @@ namespace SelvaTro.Classes.CommandsDB
 
             // Only the loop condition reads the flag, so clearing RunThread stops polling after
             // the current pass and its one-second sleep, not mid-request.
-            while (RunThread) //#LOCK
+            while (RunThread)
             {
                 dynamic docTask = null;
                 int pp = 1;
@@ -80,33 +80,30 @@ namespace SelvaTro.Classes.CommandsDB
                                 if (pp == 2)
                                 {
                                     LogFiles.SaveLogFile(String.Format("Rebuild composition start pp2"), LogFiles.enumSource.ComandsDB);
-                                    using (RebuidComposition2 RebuidComposition = new RebuidComposition2((string)docTask.job_name))
+                                    using (RebuidComposition2 composition = new RebuidComposition2((string)docTask.job_name))
                                     {
-                                        int client = 1;
-
                                         // An empty Error on the composition object is written back
                                         // as success; the number passed is the prepress mode used.
                                         CouchDB.WriteCommandDocument(
-                                            (CouchDB.enumTypeConnection)client,
+                                            CouchDB.enumTypeConnection.Client,
                                             (string)docTask.job_name,
                                             2,
-                                            RebuidComposition.Error == ""
+                                            composition.Error == ""
                                             );
-                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", RebuidComposition.Error), LogFiles.enumSource.ComandsDB);
+                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", composition.Error), LogFiles.enumSource.ComandsDB);
                                     }
                                 }
                                 else
                                 {
-                                    using (RebuidComposition RebuidComposition = new RebuidComposition((string)docTask.job_name))
+                                    using (RebuidComposition composition = new RebuidComposition((string)docTask.job_name))
                                     {
-                                        int client = 1;
                                         CouchDB.WriteCommandDocument(
-                                            (CouchDB.enumTypeConnection)client,
+                                            CouchDB.enumTypeConnection.Client,
                                             (string)docTask.job_name,
                                             1,
-                                            RebuidComposition.Error == ""
+                                            composition.Error == ""
                                             );
-                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", RebuidComposition.Error), LogFiles.enumSource.ComandsDB);
+                                        LogFiles.SaveLogFile(String.Format("Rebuild composition: {0}", composition.Error), LogFiles.enumSource.ComandsDB);
                                     }
                                 }
                             }
