@@ -137,7 +137,7 @@ namespace SelvaTro.Classes
                 {
                     // Images are stamped with the job's horizontal resolution when it differs, but
                     // only when at least two resolution values exist.
-                    if (myPPF.resolution?.Count >= 2 && im.Image.Density.X.ToInt() != myPPF.resolution[0].ToInt())
+                    if (myPPF.resolution?.Count >= 2 && im.Image.Density.X.ToInt() != myPPF.resolution[0])
                         im.Image.Density = new Density(myPPF.resolution[0]);
 
                     string tempFile = Path.GetTempFileName();
@@ -212,8 +212,7 @@ namespace SelvaTro.Classes
                         {
                             im.Image.Write(tempFile, MagickFormat.Png);
                             byte[] defaultView_bytes = File.ReadAllBytes(tempFile);
-                            string imagename = im.Name;
-                            var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, imagename, defaultView_bytes);
+                            var result = CouchDB.PNG_Couch(CouchDB.enumTypeConnection.Client, CouchDB.enumTypeDB.final2Sheet, sheetID, im.Name, defaultView_bytes);
                             if (Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("FRONT") ||
                                 Path.GetFileNameWithoutExtension(im.Name).ToUpper().EndsWith("BACK")
                             )
@@ -655,13 +654,12 @@ namespace SelvaTro.Classes
                 if (myPPF._attachments == null) return;
                 // The key width in pixels is computed with the first DPI and used for every
                 // image's zone lines.
-                int key_width = ExtendedMethods.MmToPixel(KeyWidth, myPPF.FirstDPI).ToInt();
+                int key_width = ExtendedMethods.MmToPixel(KeyWidth, myPPF.FirstDPI);
                 foreach (var item in myPPF._attachments)
                 {
                     if (item.Name.EndsWith(".png"))
                     {
-                        var xx = CouchDB.Get_Couch_Image(CouchDB.enumTypeConnection.Server, CouchDB.enumTypeDB.SlicedJobs, JobName, item.Name);
-                        Bitmap myImage = (Bitmap)xx;
+                        Bitmap myImage = CouchDB.Get_Couch_Image(CouchDB.enumTypeConnection.Server, CouchDB.enumTypeDB.SlicedJobs, JobName, item.Name);
                         var converted = (MagickImage)new MagickFactory().Image.Create(myImage);
                         myImage.Dispose();
                         // This reads ConfigFile.PrepressLayout, not the lower-cased PrepressLayout
@@ -681,10 +679,10 @@ namespace SelvaTro.Classes
                         converted.Dispose();
                         // Names with more than two underscore parts are split as job_side_code,
                         // with the side and code picking the separation colour for the zone lines.
-                        string[] Conversions = ((string)item.Name).Split('_');
-                        if (Conversions.Count() > 2)
+                        string[] nameParts = ((string)item.Name).Split('_');
+                        if (nameParts.Count() > 2)
                         {
-                            InsertSliceLinesInPicture insertLines = new InsertSliceLinesInPicture(myImage, key_width, GetRgbBySideName(Conversions[1], Conversions[2]));
+                            InsertSliceLinesInPicture insertLines = new InsertSliceLinesInPicture(myImage, key_width, GetRgbBySideName(nameParts[1], nameParts[2]));
                             MyImage image = new MyImage() { Name = item.Name, Image = insertLines.ConvertedImage };
                             ListImages.Add(image);
                         }
@@ -801,7 +799,7 @@ namespace SelvaTro.Classes
             double PrintHeight = ExtendedMethods.MmToPixel(ConfigFile.PrintHeight, myPPF.FirstDPI);
             if (PrintHeight > 0 && _im.Height > PrintHeight)
             {
-                _im.Crop((uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintHeight), Gravity.North);
+                _im.Crop(_im.Width, (uint)ExtendedMethods.ToInt(PrintHeight), Gravity.North);
                 _im.ResetPage();
             }
         }
@@ -818,12 +816,12 @@ namespace SelvaTro.Classes
             {
                 // The bottom region up to the print start is painted white, blanking it without
                 // changing the image size.
-                using (MagickImage white = new MagickImage(MagickColors.White, (uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(PrintStart)))
+                using (MagickImage white = new MagickImage(MagickColors.White, _im.Width, (uint)ExtendedMethods.ToInt(PrintStart)))
                     _im.Composite(white, Gravity.South);
             }
             if (EndPrintLenght > 0 && _im.Height > EndPrintLenght)
             {
-                _im.Crop((uint)ExtendedMethods.ToInt(_im.Width), (uint)ExtendedMethods.ToInt(_im.Height - EndPrintLenght), Gravity.South);
+                _im.Crop(_im.Width, (uint)ExtendedMethods.ToInt(_im.Height - EndPrintLenght), Gravity.South);
                 _im.ResetPage();
             }
         }
@@ -853,7 +851,7 @@ namespace SelvaTro.Classes
             // keeping their content on the bottom edge.
             if (im.Height < PrintHeight)
             {
-                MagickImage bground = new MagickImage(MagickColors.White, im.Width, (uint)PrintHeight.ToInt());
+                MagickImage bground = new MagickImage(MagickColors.White, im.Width, (uint)PrintHeight);
                 bground.Composite(im, Gravity.South);
                 im.Dispose();
                 im = bground;
@@ -901,7 +899,7 @@ namespace SelvaTro.Classes
             inkzoneprofileNode.Attributes.Append(locked);
             xmlDoc.AppendChild(inkzoneprofileNode);
 
-            var typex = "";
+            var zoneSettingsX = "";
             int front_i = 0, back_i = 0;
             XmlNode inkzoneprofileFrontNode = xmlDoc.CreateElement("InkZoneProfile");
             XmlAttribute side1 = xmlDoc.CreateAttribute("Side");
@@ -919,12 +917,12 @@ namespace SelvaTro.Classes
                 separationName.Value = JobConverted.front[x].name;
                 separation.Attributes.Append(separationName);
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
-                typex = "";
+                zoneSettingsX = "";
                 // Each zone value gets three decimals separated by spaces, with a decimal point
                 // whatever the current culture.
                 for (int ii = 0; ii < JobConverted.front[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.front[x].zonesettingsx_org[ii]));
-                separationValue.Value = typex;
+                    zoneSettingsX += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", JobConverted.front[x].zonesettingsx_org[ii]));
+                separationValue.Value = zoneSettingsX;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileFrontNode.AppendChild(separation);
                 // sRGB parts are scaled from 0–255 to 0–1 with two decimals; for example 128
@@ -940,10 +938,10 @@ namespace SelvaTro.Classes
                 separationName.Value = JobConverted.back[x].name;
                 separation.Attributes.Append(separationName);
                 XmlAttribute separationValue = xmlDoc.CreateAttribute("ZoneSettingsX");
-                typex = "";
+                zoneSettingsX = "";
                 for (int ii = 0; ii < JobConverted.back[x].zonesettingsx_org.Count; ii++)
-                    typex += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", (double)JobConverted.back[x].zonesettingsx_org[ii]));
-                separationValue.Value = typex;
+                    zoneSettingsX += ((ii > 0 ? " " : "") + string.Format(CultureInfo.InvariantCulture, "{0:F3}", JobConverted.back[x].zonesettingsx_org[ii]));
+                separationValue.Value = zoneSettingsX;
                 separation.Attributes.Append(separationValue);
                 inkzoneprofileBackNode.AppendChild(separation);
                 color += "<Color Name=\"" + System.Security.SecurityElement.Escape(JobConverted.back[x].name) + "\" CMYK=\"" + String.Join(" ", JobConverted.back[x].cmyk.Select(c => c.ToInt()).ToArray()) + "\" sRGB=\"" + string.Join(" ", JobConverted.back[x].rgb.Select(c => Math.Round(c / 255, 2).ToString(CultureInfo.InvariantCulture)).ToArray()) + "\"/>\n";

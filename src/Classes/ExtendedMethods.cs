@@ -13,11 +13,6 @@ namespace SelvaTro.Classes
             return (int)Math.Round(value);
         }
 
-        public static int ToInt(this int value)
-        {
-            return value;
-        }
-
         /// <summary>
         /// Text that is no number gives 0; a decimal value is rounded.
         /// </summary>
