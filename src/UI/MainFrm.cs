@@ -23,7 +23,6 @@ using TrayIconRefresh;
 using License;
 using System.Net.NetworkInformation;
 using SelvaTro.UI;
-using FormSettings = SelvaTro.Properties.Settings;
 
 namespace SelvaTro.UI
 {
@@ -43,7 +42,7 @@ namespace SelvaTro.UI
         const string ProcMessagePause = "Pause";
         string configPath;
         private string appVersion = Application.ProductVersion;
-        FormSettings frmSettings = new FormSettings();
+        Settings frmSettings = new Settings();
 
         ConvertJobs convertJobs;
 
@@ -77,7 +76,7 @@ namespace SelvaTro.UI
             InitializeComponent();
 
 
-            panelLogo.BackgroundImage = (Image)IconThemeProvider.LoadBitmap();
+            panelLogo.BackgroundImage = IconThemeProvider.LoadBitmap();
             this.notifyIconApp.Icon = IconThemeProvider.LoadIcon("");
 
             // Tries the wired adapter first and uses the wireless one only when the Ethernet
@@ -107,8 +106,8 @@ namespace SelvaTro.UI
 
             // Allows one process with this name. When a second copy starts, it sets the flag,
             // closes and kills itself before loading any config.
-            ProcessLimit bEXE_Running = new ProcessLimit(System.Diagnostics.Process.GetCurrentProcess().ProcessName, 1);
-            if (bEXE_Running.ExceedLimit)
+            ProcessLimit processLimit = new ProcessLimit(System.Diagnostics.Process.GetCurrentProcess().ProcessName, 1);
+            if (processLimit.ExceedLimit)
             {
                 fromExceedLimit = true;
                 Close();
@@ -140,14 +139,14 @@ namespace SelvaTro.UI
             {
                 var lst = CouchDB.GetDataBaseList();
 
-                bool f1 = (lst.IndexOf("inkzone-prepress") >= 0);
-                bool f2 = (lst.IndexOf("inkzone-prepress-2") >= 0);
-                bool f3 = (lst.IndexOf("v10") >= 0);
+                bool hasPrepress = (lst.IndexOf("inkzone-prepress") >= 0);
+                bool hasPrepress2 = (lst.IndexOf("inkzone-prepress-2") >= 0);
+                bool hasV10 = (lst.IndexOf("v10") >= 0);
 
                 // Example: if the list has "inkzone-prepress" and "inkzone-prepress-2" but not
-                // "v10", then f1 is true, f2 is true and f3 is false, so the test is false and
-                // mode 1 is used. If "inkzone-prepress" is missing, mode 2 is always used.
-                if (!f1 || (f2 & f3))
+                // "v10", the test is false and mode 1 is used. If "inkzone-prepress" is missing,
+                // mode 2 is always used.
+                if (!hasPrepress || (hasPrepress2 & hasV10))
                 {
                     ConfigFile.UsePrepress = 2;
                 }
@@ -242,8 +241,7 @@ namespace SelvaTro.UI
         /// </summary>
         private void FillLanguage()
         {
-            string val = "";
-            val = LanguageFile.GetVal(lblTitle.Text);
+            string val = LanguageFile.GetVal(lblTitle.Text);
             if (val != "")
             {
                 lblTitle.Text = val;
