@@ -70,7 +70,7 @@ namespace SelvaTro.Classes
                 this.RGBColor = new string[] { "254", "216", "177" };
 
                 string[] _rgbNotFound = RGBColor;
-                string[] _cymkNotFound = CMYKColor;
+                string[] _cmykNotFound = CMYKColor;
 
                 try
                 {
@@ -79,10 +79,10 @@ namespace SelvaTro.Classes
 
                     stTarget _closestColor = (targets.rows ?? new List<stTarget>()).OrderByDescending(x => CalculateSimilarity(x.key, _color)).FirstOrDefault();
 
-                    if (IsDieCuttingColor(_color, diecutting, ref _cymkNotFound, ref _rgbNotFound))
+                    if (IsDieCuttingColor(_color, diecutting, ref _cmykNotFound, ref _rgbNotFound))
                     {
                         this.RGBColor = _rgbNotFound;
-                        this.CMYKColor = _cymkNotFound;
+                        this.CMYKColor = _cmykNotFound;
                     }
                     else
                     {

@@ -105,15 +105,12 @@ namespace SelvaTro.Classes
                 int _toAdd = ((keysW - slicesW) / (2 * sliceWidth)).ToInt();
                 for (int i = _toAdd; i > 0; i--)
                 {
-                    Slice _s = new Slice();
-                    SliceList.Insert(0, _s);
-                    Slice s = new Slice();
-                    SliceList.Add(s);
+                    SliceList.Insert(0, new Slice());
+                    SliceList.Add(new Slice());
                 }
                 if ((keysW - slicesW) % 2 != 0)
                 {
-                    Slice s = new Slice();
-                    SliceList.Add(s);
+                    SliceList.Add(new Slice());
                 }
             }
             imageWidth = keysW;

@@ -46,8 +46,6 @@ namespace SelvaTro.Classes
 
             byte[,,] _myImageData = cvImage.Data;
 
-            int rows = cvImage.Rows;
-
             int _j = 0;
             byte _c = 129;
             for (int i = 0; i < cvImage.Cols; i += _pixelsVertical)
@@ -125,8 +123,6 @@ namespace SelvaTro.Classes
             Image<Rgb, byte> cvImage = new Image<Rgb, byte>(_img);
 
             byte[,,] _myImageData = cvImage.Data;
-
-            int rows = cvImage.Rows;
 
             for (int i = 0; i < cvImage.Cols; i++)
             {
