@@ -122,7 +122,7 @@ namespace SelvaTro.Classes
                 }
                 catch (Exception e)
                 {
-                    LogFiles.SaveLogFile("Failed PPF thread: " + e.Message, 1);
+                    LogFiles.SaveLogFile("Failed PPF thread: " + e.Message, (int)LogfileType.Error);
                 }
                 Thread.Sleep(1000);
 
@@ -204,7 +204,7 @@ namespace SelvaTro.Classes
 				}
 				catch (Exception e)
 				{
-                    LogFiles.SaveLogFile("Error read config file! " + e.Message, 1);
+                    LogFiles.SaveLogFile("Error read config file! " + e.Message, (int)LogfileType.Error);
                     // Rethrowing with "throw e" resets the stack trace; LoadItems is skipped, so
                     // the settings keep their earlier values.
                     throw e;
@@ -424,7 +424,7 @@ namespace SelvaTro.Classes
 			}
             catch (Exception e)
             {
-                LogFiles.SaveLogFile("Error save config file! " + e.Message, 1);
+                LogFiles.SaveLogFile("Error save config file! " + e.Message, (int)LogfileType.Error);
                 throw e;
             }
         }
@@ -767,7 +767,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception e)
             {
-                LogFiles.SaveLogFile("Error pressconnection: " + e.Message, 1);
+                LogFiles.SaveLogFile("Error pressconnection: " + e.Message, (int)LogfileType.Error);
             }
             LogFiles.SaveLogFile(string.Format("rpc:{0}-{1}-{2}-{3}-{4}-{5}-{6}-{7}-{8}", m_PrepressLayout, m_PrintPosition, m_PlateWidth, m_PlateHeight, m_PrintHeight, m_StartPrintBottom,
         m_CutOffPaper, IsServerLocal, m_strServerIPAddress), 3);

@@ -374,7 +374,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception err)
             {
-                LogFiles.SaveLogFile("failed get job struct: " + err.Message, 1);
+                LogFiles.SaveLogFile("failed get job struct: " + err.Message, (int)LogfileType.Error);
                 // Error is set here, but the constructor overwrites it with its own message when
                 // this returns false.
                 Error = "Invalid DB result for " + JobName;
@@ -477,7 +477,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception err)
             {
-                LogFiles.SaveLogFile("convert job struct " + err.Message + err.StackTrace, 1);
+                LogFiles.SaveLogFile("convert job struct " + err.Message + err.StackTrace, (int)LogfileType.Error);
                 result = false;
             }
             return result;
@@ -709,7 +709,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception err)
             {
-                LogFiles.SaveLogFile("transform separation " + err.Message, 1);
+                LogFiles.SaveLogFile("transform separation " + err.Message, (int)LogfileType.Error);
             }
         }
 

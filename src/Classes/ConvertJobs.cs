@@ -108,7 +108,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception exp)
             {
-                LogFiles.SaveLogFile(String.Format("faild getting existing job {0}", exp.Message), 1);
+                LogFiles.SaveLogFile(String.Format("faild getting existing job {0}", exp.Message), (int)LogfileType.Error);
             }
             Thread.Sleep(500);
             return jobsList;
@@ -187,7 +187,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception exp)
             {
-                LogFiles.SaveLogFile(String.Format("Failed convert job {0}", exp.Message), 1);
+                LogFiles.SaveLogFile(String.Format("Failed convert job {0}", exp.Message), (int)LogfileType.Error);
             }
             finally
             {

@@ -35,7 +35,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception err)
             {
-                LogFiles.SaveLogFile("failed get preview job: " + err.Message, 1);
+                LogFiles.SaveLogFile("failed get preview job: " + err.Message, (int)LogfileType.Error);
             }
         }
 
@@ -79,7 +79,7 @@ namespace SelvaTro.Classes
             }
             catch (Exception err)
             {
-                LogFiles.SaveLogFile("failed preview time: " + err.Message, 1);
+                LogFiles.SaveLogFile("failed preview time: " + err.Message, (int)LogfileType.Error);
             }
             return 0;
         }

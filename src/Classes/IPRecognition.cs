@@ -176,7 +176,7 @@ namespace SelvaTro.Classes
             }
             catch(Exception ex)
             {
-                LogFiles.SaveLogFile("iprecg: " + ex.Message, 1);
+                LogFiles.SaveLogFile("iprecg: " + ex.Message, (int)LogfileType.Error);
             }
             messageReceived = true;
         }

@@ -157,7 +157,7 @@ namespace SelvaTro.Classes
                 }
                 catch (IOException ex)
                 {
-                    LogFiles.SaveLogFile(ex.Message, 1);
+                    LogFiles.SaveLogFile(ex.Message, (int)LogfileType.Error);
                 }
             }
         }
@@ -187,7 +187,7 @@ namespace SelvaTro.Classes
 						}
 						catch (Exception e)
                         {
-                            LogFiles.SaveLogFile($"Error df - {e.ToString()}", 1);
+                            LogFiles.SaveLogFile($"Error df - {e.ToString()}", (int)LogfileType.Error);
 						}
 					}
 				}

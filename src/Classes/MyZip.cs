@@ -25,7 +25,7 @@ namespace SelvaTro.Classes
                 }
                 catch(Exception ex)
                 {
-                    LogFiles.SaveLogFile("failed create slice zip: " + ex.Message, 1);
+                    LogFiles.SaveLogFile("failed create slice zip: " + ex.Message, (int)LogfileType.Error);
                     compressedBytes = null;
                 }
             }
@@ -47,7 +47,7 @@ namespace SelvaTro.Classes
             }
             catch(Exception ex)
             {
-                LogFiles.SaveLogFile("failed extract slice zip: " + ex.Message, 1);
+                LogFiles.SaveLogFile("failed extract slice zip: " + ex.Message, (int)LogfileType.Error);
                 _ret = "";
             }
             return _ret;

@@ -91,7 +91,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile(ex.ToString(), 1);
+                LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
             }
 
             return;
@@ -138,7 +138,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile(ex.ToString(), 1);
+                LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
             }
 
             return;
@@ -184,7 +184,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile(ex.ToString(), 1);
+                LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                 sRevision = string.Empty;
             }
 
@@ -224,7 +224,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile("failed post setLimitDB " + ex.ToString(), 1);
+                    LogFiles.SaveLogFile("failed post setLimitDB " + ex.ToString(), (int)LogfileType.Error);
                     sRevision = string.Empty;
                 }
             }
@@ -255,7 +255,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile(ex.ToString(), 1);
+                LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                 lDB.Clear();
                 return lDB;
             }
@@ -296,7 +296,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile("Failed delete job! " + ex.Message, 1);
+                    LogFiles.SaveLogFile("Failed delete job! " + ex.Message, (int)LogfileType.Error);
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sRevision = string.Empty;
                 }
             }
@@ -402,7 +402,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sRevision = string.Empty;
                 }
             }
@@ -444,7 +444,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sRevision = string.Empty;
                 }
             }
@@ -491,7 +491,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile("updateDBex: " + _DBType.ToString() + " " + _jobName + " " + recvString + "! " + ex.Message, 1);
+                LogFiles.SaveLogFile("updateDBex: " + _DBType.ToString() + " " + _jobName + " " + recvString + "! " + ex.Message, (int)LogfileType.Error);
                 retCode = -1;
             }
             return retCode;
@@ -557,7 +557,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile("updateDBex: " + _DBType.ToString() + " " + _jobName + " " + recvString + "! " + ex.Message, 1);
+                LogFiles.SaveLogFile("updateDBex: " + _DBType.ToString() + " " + _jobName + " " + recvString + "! " + ex.Message, (int)LogfileType.Error);
                 retCode = -1;
             }
             return retCode;
@@ -628,7 +628,7 @@ namespace SelvaTro.DataBase
                 }
                 catch
                 {
-                    LogFiles.SaveLogFile("No revision! Document not exists!", 1);
+                    LogFiles.SaveLogFile("No revision! Document not exists!", (int)LogfileType.Error);
                     sRevision = "";
                 }
             }
@@ -679,7 +679,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     retCode = -1;
                 }
             }
@@ -729,7 +729,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     retCode = -1;
                 }
             }
@@ -777,7 +777,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sResult = "";
                 }
             }
@@ -815,7 +815,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     retCode = -1;
                 }
             }
@@ -852,7 +852,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString() +  string.Format(" ## {0}/{1}/{2}", DBAddress(_conn), sDBName, _jobName), 1);
+                    LogFiles.SaveLogFile(ex.ToString() +  string.Format(" ## {0}/{1}/{2}", DBAddress(_conn), sDBName, _jobName), (int)LogfileType.Error);
                     sReturned = "";
                 }
             }
@@ -888,7 +888,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sReturned = "";
                 }
             }
@@ -927,7 +927,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     bitmap = null;
                 }
             }
@@ -962,7 +962,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     zip = null;
                 }
             }
@@ -1009,7 +1009,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                 }
             }
             return result;
@@ -1043,7 +1043,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sResult = string.Empty;
                     return sResult;
                 }
@@ -1078,8 +1078,8 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(sURL, 1);
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(sURL, (int)LogfileType.Error);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     sResult = string.Empty;
                     return sResult;
                 }
@@ -1118,7 +1118,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile(string.Format("existdb: {0} ; {1}",_webRequest, ex.ToString()), 1);
+                LogFiles.SaveLogFile(string.Format("existdb: {0} ; {1}",_webRequest, ex.ToString()), (int)LogfileType.Error);
                 result = -1;
             }
             return result;
@@ -1160,7 +1160,7 @@ namespace SelvaTro.DataBase
             catch (Exception ex)
             {
               
-                LogFiles.SaveLogFile(ex.ToString(), 1);
+                LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                 result = false;
             }
             return result;
@@ -1207,7 +1207,7 @@ namespace SelvaTro.DataBase
             }
             catch (Exception ex)
             {
-                LogFiles.SaveLogFile("failed create db " + ex.ToString(), 1);
+                LogFiles.SaveLogFile("failed create db " + ex.ToString(), (int)LogfileType.Error);
                 result = false;
             }
             return result;
@@ -1269,7 +1269,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile("updatepreviewex: " + _jobName + ex.Message, 1);
+                    LogFiles.SaveLogFile("updatepreviewex: " + _jobName + ex.Message, (int)LogfileType.Error);
                     retCode = -2;
                 }
             }
@@ -1305,8 +1305,8 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(sURL, 1);
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(sURL, (int)LogfileType.Error);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     lastSeq = string.Empty;
                     return lastSeq;
                 }
@@ -1344,8 +1344,8 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(sURL, 1);
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(sURL, (int)LogfileType.Error);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                     jsonDoc = string.Empty;
                     return jsonDoc;
                 }
@@ -1403,7 +1403,7 @@ namespace SelvaTro.DataBase
                 }
                 catch (Exception ex)
                 {
-                    LogFiles.SaveLogFile(ex.ToString(), 1);
+                    LogFiles.SaveLogFile(ex.ToString(), (int)LogfileType.Error);
                 }
             }
         }
