@@ -78,17 +78,17 @@ namespace SelvaTro.Classes
 		{  
 			// set defaults here
 			m_strCfgPathFile = "";
-			m_strServerIPAddress = "localhost";
-			m_StartPrintBottom = 59.5;
-			m_PrintHeight = 510;
-			m_PlateHeight = 605;
-			m_PlateWidth = 745;
-			m_CutOffPaper = 0;
-			m_PrepressLayout = "plate";
-			m_PrintPosition = "centered";
-			m_UseIZPerfectSetup = true;
+			m_strServerIPAddress = m_const.strServerIPAddress;
+			m_StartPrintBottom = m_const.iStartPrintBottom;
+			m_PrintHeight = m_const.iPrintHeight;
+			m_PlateHeight = m_const.iPlateHeight;
+			m_PlateWidth = m_const.iPlateWidth;
+			m_CutOffPaper = m_const.iCutOffPaper;
+			m_PrepressLayout = m_const.strPrepressLayout;
+			m_PrintPosition = m_const.strPrintPosition;
+			m_UseIZPerfectSetup = m_const.bUseIZPerfectSettup;
 			m_Running = true;
-			m_LogActive = false;
+			m_LogActive = m_const.bLogActive;
 			iErrorState = 16;
 		}
         public static bool IsSaveXML { get; set; } = false;
